@@ -1,0 +1,10 @@
+namespace GarroLor.Interfaces
+{
+    /// <summary>
+    /// Location permission check used before location features run.
+    /// </summary>
+    public interface IAppPermission
+    {
+        bool CanAccessLocation();
+    }
+}

@@ -1,0 +1,27 @@
+using MagicGradients;
+using System;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace GarroLor.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    [XamlFilePath("Views\\PrismMasterDetailPage.xaml")]
+    public partial class PrismMasterDetailPage : MasterDetailPage
+    {
+        public PrismMasterDetailPage()
+        {
+            // Must run before any named XAML element is used.
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// Handles Released of a menu button; resets its text to white, so any Pressed color change
+        /// does not persist.
+        /// </summary>
+        void OnButtonReleased(object sender, EventArgs e)
+        {
+            (sender as Button).TextColor = Color.White;
+        }
+    }
+}
