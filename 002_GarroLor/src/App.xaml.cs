@@ -18,6 +18,7 @@ using Xamarin.Essentials;
 using Prism.Navigation;
 using GarroLor.Views;
 using Prism.Services;
+using GarroLor.ViewModels;
 
 namespace GarroLor
 {
@@ -44,6 +45,8 @@ namespace GarroLor
 
         protected override void OnInitialized()
         {
+            _dialogService = Container.Resolve<IPageDialogService>();
+
             _digitalPrint = new DigitalPrint(_dialogService);
 
             if (Device.RuntimePlatform == "iOS")
@@ -66,6 +69,63 @@ namespace GarroLor
 
             TratarLogin();
         }
+
+        #region Registro das páginas
+
+        protected override void RegisterTypes(IContainerRegistry containerRegistry)
+        {
+            containerRegistry.RegisterForNavigation<NavigationPage>();
+            containerRegistry.RegisterForNavigation<NavigationMenuPage, NavigationMenuPageViewModel>();
+            containerRegistry.RegisterForNavigation<PrismMasterDetailPage, PrismMasterDetailPageViewModel>();
+            containerRegistry.RegisterForNavigation<LoginPage, LoginPageViewModel>();
+            containerRegistry.RegisterForNavigation<SavedCardsLoginPage, SavedCardsLoginPageViewModel>();
+            containerRegistry.RegisterForNavigation<GreetingPage, GreetingPageViewModel>();
+            containerRegistry.RegisterForNavigation<PdfAcceptPage, PdfAcceptPageViewModel>();
+            containerRegistry.RegisterForNavigation<PdfWebViewPage, PdfWebViewPageViewModel>();
+            containerRegistry.RegisterForNavigation<TabbedDetailsPage>();
+            containerRegistry.RegisterForNavigation<PaymentCardsPage, PaymentCardsPageViewModel>();
+            containerRegistry.RegisterForNavigation<PaymentCardPage, PaymentCardPageViewModel>();
+            containerRegistry.RegisterForNavigation<InvoicesPage, InvoicesPageViewModel>();
+            containerRegistry.RegisterForNavigation<InvoicePage, InvoicePageViewModel>();
+            containerRegistry.RegisterForNavigation<LastEntriesPage, LastEntriesPageViewModel>();
+            containerRegistry.RegisterForNavigation<PointsPage, PointsPageViewModel>();
+            containerRegistry.RegisterForNavigation<StoresFilterPage, StoresFilterPageViewModel>();
+            containerRegistry.RegisterForNavigation<StoresPage, StoresPageViewModel>();
+            containerRegistry.RegisterForNavigation<MapsPage, MapsPageViewModel>();
+            containerRegistry.RegisterForNavigation<MapsiOSPage, MapsiOSPageViewModel>();
+            containerRegistry.RegisterForNavigation<AlertsPage, AlertsPageViewModel>();
+            containerRegistry.RegisterForNavigation<ContactPage, ContactPageViewModel>();
+            containerRegistry.RegisterForNavigation<CardPage, CardPageViewModel>();
+            containerRegistry.RegisterForNavigation<WalletPage, WalletPageViewModel>();
+            containerRegistry.RegisterForNavigation<SavedCardsListPage, SavedCardsListPageViewModel>();
+            containerRegistry.RegisterForNavigation<AddEditCardsPage, AddEditCardsPageViewModel>();
+            containerRegistry.RegisterForNavigation<OtherServicesPage, OtherServicesPageViewModel>();
+            containerRegistry.RegisterForNavigation<OtherServicesInvoicePage, OtherServicesInvoicePageViewModel>();
+            containerRegistry.RegisterForNavigation<OtherServicesInvoiceInstallmentPage, OtherServicesInvoiceInstallmentPageViewModel>();
+            containerRegistry.RegisterForNavigation<OtherServicesSMSPage, OtherServicesSMSPageViewModel>();
+            containerRegistry.RegisterForNavigation<OtherServicesCancelCardPage, OtherServicesCancelCardPageViewModel>();
+            containerRegistry.RegisterForNavigation<OtherServicesBlockCardPage, OtherServicesBlockCardPageViewModel>();
+            containerRegistry.RegisterForNavigation<OtherServicesUnlockCardPage, OtherServicesUnlockCardPageViewModel>();
+            containerRegistry.RegisterForNavigation<OtherServicesChangePWDPage, OtherServicesChangePWDPageViewModel>();
+            containerRegistry.RegisterForNavigation<OtherServicesChangeDueDatePage, OtherServicesChangeDueDatePageViewModel>();
+            containerRegistry.RegisterForNavigation<OtherServicesValidateTransferLimitPage, OtherServicesValidateTransferLimitPageViewModel>();
+            containerRegistry.RegisterForNavigation<OtherServicesTransferLimitPage, OtherServicesTransferLimitPageViewModel>();
+            containerRegistry.RegisterForNavigation<OtherServicesPurchaseAuthorizationPage, OtherServicesPurchaseAuthorizationPageViewModel>();
+            containerRegistry.RegisterForNavigation<OtherServicesPayQrCodePage, OtherServicesPayQrCodePageViewModel>();
+            containerRegistry.RegisterForNavigation<OtherServicesPayQrCodeConfirmationPage, OtherServicesPayQrCodeConfirmationPageViewModel>();
+            containerRegistry.RegisterForNavigation<OtherServicesBillPaymentStartPage, OtherServicesBillPaymentStartPageViewModel>();
+            containerRegistry.RegisterForNavigation<OtherServicesPayBarCodePage, OtherServicesPayBarCodePageViewModel>();
+            containerRegistry.RegisterForNavigation<OtherServicesPixPaymentStartPage, OtherServicesPixPaymentStartPageViewModel>();
+            containerRegistry.RegisterForNavigation<OtherServicesPixEffectPaymentPage, OtherServicesPixEffectPaymentPageViewModel>();
+            containerRegistry.RegisterForNavigation<OtherServicesPixConfirmationPage, OtherServicesPixConfirmationPageViewModel>();
+            containerRegistry.RegisterForNavigation<OtherServicesProofPaymentsPage, OtherServicesProofPaymentsPageViewModel>();
+            containerRegistry.RegisterForNavigation<OtherServicesFingerPrintAuthentication, OtherServicesFingerPrintAuthenticationViewModel>();
+            containerRegistry.RegisterForNavigation<OtherServicesSynchronizationPage, OtherServicesSynchronizationPageViewModel>();
+            containerRegistry.RegisterForNavigation<OtherServicesWebPage, OtherServicesWebPageViewModel>();
+            containerRegistry.Register<GarroLor.Custom.CustomChavePixEntry>();
+        }
+
+        #endregion
 
         private void GetParameters()
         {
@@ -215,7 +275,7 @@ namespace GarroLor
         {
             try
             {
-                _sqliteConnection = DependencyService.Get<ISQLiteConnection>().GetConnection();
+                _sqliteConnection = DependencyService.Get<GarroLor.Interfaces.ISQLiteConnection>().GetConnection();
 
                 bool isFirst = VersionTracking.IsFirstLaunchForCurrentVersion;
                 bool isFirstBuild = VersionTracking.IsFirstLaunchForCurrentBuild;
@@ -263,7 +323,7 @@ namespace GarroLor
 
         private void CreateSQLiteTables()
         {
-            _sqliteConnection = DependencyService.Get<ISQLiteConnection>().GetConnection();
+            _sqliteConnection = DependencyService.Get<GarroLor.Interfaces.ISQLiteConnection>().GetConnection();
 
             var existsLogin = dbExists("Login");
             var existsAlert = dbExists("Alert");
@@ -327,7 +387,7 @@ namespace GarroLor
             _dataAccess.SetCurrentPage("app");
 
             if (lista.Count == 0)
-                Commom.GoToLoginPage(NavigationService, null);
+                Commom.GoToLoginPage(NavigationService);
             else if (lista.Count == 1)
             {
                 var login = lista[0];

@@ -13,7 +13,6 @@ using System.Threading.Tasks;
 using Plugin.Vibrate;
 using Plugin.Connectivity;
 using Prism.Services;
-using GarroLor.PopUps;
 using Plugin.Fingerprint;
 using GarroLor.Services;
 using GarroLor.Interfaces;
@@ -126,7 +125,7 @@ namespace GarroLor.Classes
             }
         }
 
-        public static async void GoToGreetingPage(INavigationService navigationService, bool loading, NavigationParameters navigationParams = null)
+        public static async void GoToGreetingPage(INavigationService navigationService, bool loading = false, NavigationParameters navigationParams = null)
         {
             DatabaseModels.Login login;
             Cartao cartao;

@@ -1,6 +1,5 @@
 using GarroLor.Database;
 using GarroLor.Models;
-using GarroLor.ResxLanguage;
 using Plugin.Fingerprint;
 using Plugin.Fingerprint.Abstractions;
 using Prism.Navigation;
@@ -165,7 +164,7 @@ namespace GarroLor.Classes
                         var navigationParameters = new NavigationParameters();
                         navigationParameters.Add("cartao", cartao);
 
-                        Commom.GoToGreetingPage(navigationService, parameters: navigationParameters);
+                        Commom.GoToGreetingPage(navigationService, navigationParams: navigationParameters);
                     }
                 }
             }
@@ -211,7 +210,7 @@ namespace GarroLor.Classes
                     var navigationParametersConst = new NavigationParameters();
                     navigationParametersConst.Add("cartao", cartao);
 
-                    Commom.GoToGreetingPage(navigationService, parameters: navigationParametersConst);
+                    Commom.GoToGreetingPage(navigationService, navigationParams: navigationParametersConst);
                 }
             }
         }

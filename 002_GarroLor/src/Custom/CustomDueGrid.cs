@@ -1,6 +1,6 @@
 using GarroLor.Enum;
 using GarroLor.Models;
-using GarroLor.Models.Acesso;
+using static GarroLor.Models.Acesso;
 using GarroLor.Resources;
 using GarroLor.ViewModels;
 using GarroLor.Services;
@@ -10,7 +10,7 @@ using Prism.Navigation;
 using System;
 using System.Collections.ObjectModel;
 using Xamarin.Forms;
-using Util;
+using static GarroLor.Custom.Util;
 using Xamarin.Essentials;
 using Acr.UserDialogs;
 using Recursos = GarroLor.Resources.Resources;

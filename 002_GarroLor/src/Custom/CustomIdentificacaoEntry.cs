@@ -1,4 +1,4 @@
-using GarroLor.Models.Acesso;
+using static GarroLor.Models.Acesso;
 using Xamarin.Forms;
 using GarroLor.Enum;
 

@@ -180,7 +180,7 @@ namespace GarroLor.Custom
                         {
                             FontFamily = serviceInfo[0],
                             Glyph = serviceInfo[1],
-                            Color = Color.FromHex(Resources.Resources.Parametros.OtherServicesIconColor)
+                            Color = Color.FromHex(GarroLor.Resources.Resources.Parametros.OtherServicesIconColor)
                         },
                         Aspect = Aspect.AspectFit,
                         WidthRequest = 60,

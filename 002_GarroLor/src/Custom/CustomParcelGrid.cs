@@ -147,7 +147,7 @@ namespace GarroLor.Custom
                 HorizontalScrollBarVisibility = ScrollBarVisibility.Never,
                 VerticalScrollBarVisibility = ScrollBarVisibility.Default,
                 VerticalOptions = LayoutOptions.StartAndExpand,
-                BackgroundColor = ((Color)converter.ConvertFromInvariantString(Resources.Resources.Parametros.ContentPageBackgroundColor)),
+                BackgroundColor = ((Color)converter.ConvertFromInvariantString(GarroLor.Resources.Resources.Parametros.ContentPageBackgroundColor)),
                 Content = gridMaster,
             };
 

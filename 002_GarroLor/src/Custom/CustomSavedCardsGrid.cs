@@ -1,6 +1,5 @@
 using GarroLor.Classes;
 using GarroLor.Database;
-using GarroLor.Resources;
 using GarroLor.Services;
 using Prism.Navigation;
 using System;
@@ -9,6 +8,7 @@ using System.Collections.ObjectModel;
 using Prism.Services;
 using Plugin.InputKit.Shared.Controls;
 using Xamarin.Forms;
+using RadioButton = Plugin.InputKit.Shared.Controls.RadioButton;
 using static GarroLor.Resources.Resources;
 
 namespace GarroLor.Custom

@@ -2,7 +2,7 @@ using GarroLor.DatabaseModels;
 using GarroLor.Helper;
 using GarroLor.Interfaces;
 using GarroLor.Models;
-using GarroLor.Models.Acesso;
+using static GarroLor.Models.Acesso;
 using GarroLor.Services;
 using Microsoft.Win32.SafeHandles;
 using System;
@@ -426,7 +426,7 @@ namespace GarroLor.Database
             {
                 // Counts the receipts of the current client's card, not of comprovante.Cartao, so
                 // the limit applies to that card.
-                List<Comprovante> comprovantes = GetComprovantes(Cliente.Cartao.Numero);
+                List<Comprovante> comprovantes = GetComprovantes(Acesso.Cliente.Cartao.Numero);
                 if (comprovantes.Count < 4)
                 {
                     _database.Insert(comprovante);

@@ -1,4 +1,3 @@
-using GarroLor.Types;
 
 namespace GarroLor.Models
 {

@@ -1,4 +1,4 @@
-using GarroLor.Custom.Util;
+using static GarroLor.Custom.Util;
 using System.Collections.Generic;
 using System.Xml;
 

@@ -1,5 +1,5 @@
 using System.Xml;
-using GarroLor.Custom.Util;
+using static GarroLor.Custom.Util;
 using System.Collections.Generic;
 
 namespace GarroLor.Models

@@ -56,7 +56,8 @@ namespace GarroLor.Models
                 CartoesCliente = new CartoesCliente(GetNodeElement(element, "cartoes"));
                 CartoesBloqueados = new CartoesBloqueados(GetNodeElement(element, "cartoes_bloq"));
                 
-                // If "cartoes_bloq" is missing, Cartoes is null and this line throws.
+                // If "cartoes_bloq" is missing, GetNodeElement gives the root, which has no "cartao" child,
+                // so the list is empty.
                 if (CartoesBloqueados.Cartoes.Count > 0)       
                 {
                     ViewBlockedCardsAlert = true;

@@ -1,4 +1,3 @@
-using GarroLor.CrossCutting;
 using GarroLor.Models.Interfaces;
 using System;
 using System.Threading.Tasks;

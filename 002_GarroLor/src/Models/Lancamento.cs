@@ -1,4 +1,3 @@
-using GarroLor.Theme;
 using System.Xml;
 using GarroLor.Models.Interfaces;
 using System.Drawing;

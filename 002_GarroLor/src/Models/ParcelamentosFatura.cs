@@ -3,7 +3,7 @@ using System.Xml;
 
 using GarroLor.Models.Interfaces;
 using GarroLor.Custom;
-using GarroLor.Custom.Util;
+using static GarroLor.Custom.Util;
 
 namespace GarroLor.Models
 {

@@ -1,7 +1,7 @@
 using System;
 using System.Xml;
 using System.Collections.Generic;
-using GarroLor.Custom.Util;
+using static GarroLor.Custom.Util;
 using System.Globalization;
 
 namespace GarroLor.Models

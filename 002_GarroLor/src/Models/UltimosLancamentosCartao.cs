@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Xml;
 
-using GarroLor.Custom.Util;
+using static GarroLor.Custom.Util;
 
 namespace GarroLor.Models
 {

@@ -18,7 +18,7 @@ namespace GarroLor.ViewModels
     /// View model for the add/edit card page; the "action" navigation parameter decides whether the
     /// save inserts a new login or updates an existing one.
     /// </summary>
-    public class AddEditCardsPageViewModel : ViewModelBase, INotifyPropertyChanged
+    public class AddEditCardsPageViewModel : ViewModelBase
     {
 
         private string _apresentacao = string.Empty;
@@ -117,7 +117,7 @@ namespace GarroLor.ViewModels
         public override void OnNavigatedTo(INavigationParameters parameters)
         {
 
-            ank.SetCurrentPage("addeditcards");
+            _dataAccess.SetCurrentPage("addeditcards");
             
             if (parameters.ContainsKey("action"))
             {
@@ -228,7 +228,7 @@ namespace GarroLor.ViewModels
 
                 // Duplicate check runs on the digits-only number, the same form that is stored
                 // below.
-                if (ank.ExistLogin(NumeroCartao.Replace(".", "")))
+                if (_dataAccess.ExistLogin(NumeroCartao.Replace(".", "")))
                 {
                     Commom.Alert("Atenção", $"Este cartão já está cadastrado.", _dialogService);
                     Commom.RedToast("Erro ao inserir novo cartão.");
@@ -247,7 +247,7 @@ namespace GarroLor.ViewModels
                         Saved = RememberLoginStatus
                     };
 
-                    ank.InsertLogin(_login);
+                    _dataAccess.InsertLogin(_login);
                     Commom.Alert("Cartão adicionado com sucesso.", _dialogService);
                     Commom.GreenToast("Cadastro realizado com sucesso.");
                     _navigationService.GoBackAsync();
@@ -261,14 +261,14 @@ namespace GarroLor.ViewModels
             {
                 // The stored login is found by the original number and the unchanged password,
                 // since both fields are disabled in edit mode.
-                Login _login = ank.GetLogin(_cartao.Numero, SenhaCartao);
+                Login _login = _dataAccess.GetLogin(_cartao.Numero, SenhaCartao);
 
                 _login.Nome = NomeCartao.ToUpper();
                 _login.Cartao = _cartao.Numero;
                 _login.Senha = SenhaCartao;
                 _login.Saved = RememberLoginStatus;
                 
-                ank.UpdateLogin(_login);
+                _dataAccess.UpdateLogin(_login);
                 Commom.Alert("Cartão atualizado com sucesso.", _dialogService);
                 Commom.GreenToast("Atualização realizada com sucesso.");
                 _navigationService.GoBackAsync();
@@ -281,7 +281,7 @@ namespace GarroLor.ViewModels
         /// </summary>
         private async void DeleteCard()
         {
-            Login login = ank.GetLogin(_cartao.Numero.Replace(".", ""), SenhaCartao);
+            Login login = _dataAccess.GetLogin(_cartao.Numero.Replace(".", ""), SenhaCartao);
 
             if (login != null)
             {
@@ -297,12 +297,12 @@ namespace GarroLor.ViewModels
                 {
                     // Only a return of exactly one affected row counts as success; otherwise no
                     // message is shown and the page stays open.
-                    if (ank.DeleteLogin(login) == 1)
+                    if (_dataAccess.DeleteLogin(login) == 1)
                     {
                         Commom.Alert("Cartão removido com sucesso.", _dialogService);
                         Commom.GreenToast("Remoção realizada com sucesso.");
 
-                        using (UserDialogs.Instance.Loading(anm, null, null, true, null))
+                        using (UserDialogs.Instance.Loading(_loadingMessage, null, null, true, null))
                         {
                             // Short pause so the loading dialog is shown before the absolute
                             // navigation rebuilds the page stack.

@@ -81,7 +81,7 @@ namespace GarroLor.ViewModels
 
         public override void OnNavigatedTo(INavigationParameters parameters)
         {
-            ank.SetCurrentPage("alerts");
+            _dataAccess.SetCurrentPage("alerts");
             
             // The list is only shown when "alertas" is passed; the code then also reads "result"
             // and needs it to be present, otherwise the cast or the Status access fails.

@@ -6,7 +6,7 @@ using Acr.UserDialogs;
 using GarroLor.Classes;
 using GarroLor.Custom;
 using GarroLor.Models;
-using GarroLor.Models.MensagemErro;
+using static GarroLor.Models.MensagemErro;
 using Prism.Navigation;
 using Prism.Services;
 using Xamarin.Essentials;
@@ -222,7 +222,7 @@ namespace GarroLor.ViewModels
 
         public override void OnNavigatedTo(INavigationParameters parameters)
         {
-            ank.SetCurrentPage("cardpage");
+            _dataAccess.SetCurrentPage("cardpage");
 
             // The Elo card is requested on every visit to the page when the option is available,
             // before the biometric password is filled in.
@@ -242,7 +242,7 @@ namespace GarroLor.ViewModels
 
         private void SolicitarCartaoElo()
         {
-            using (UserDialogs.Instance.Loading(anm, null, null, true, null))
+            using (UserDialogs.Instance.Loading(_loadingMessage, null, null, true, null))
             {
                 CardElo cardEloInterno = SolicitaCartaoVirtual();
 

@@ -1,7 +1,7 @@
 using GarroLor.Classes;
 using GarroLor.Custom;
 using GarroLor.Models;
-using GarroLor.Models.MensagemErro;
+using static GarroLor.Models.MensagemErro;
 using Prism.Commands;
 using Prism.Navigation;
 using Prism.Services;
@@ -87,7 +87,7 @@ namespace GarroLor.ViewModels
 
         public override void OnNavigatedTo(INavigationParameters parameters)
         {
-            ank.SetCurrentPage("contact");
+            _dataAccess.SetCurrentPage("contact");
 
             // The WhatsApp button is shown only for a formatted number of 12 or 13 characters;
             // other lengths leave it hidden.

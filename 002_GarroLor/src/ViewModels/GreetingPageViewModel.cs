@@ -1,9 +1,9 @@
 using Acr.UserDialogs;
 using GarroLor.Classes;
-using GarroLor.Custom.Util;
+using static GarroLor.Custom.Util;
 using GarroLor.DatabaseModels;
 using GarroLor.Models;
-using GarroLor.Models.MensagemErro;
+using static GarroLor.Models.MensagemErro;
 using Prism.Commands;
 using Prism.Navigation;
 using Prism.Services;
@@ -219,7 +219,7 @@ namespace GarroLor.ViewModels
         /// </summary>
         public override void OnNavigatedTo(INavigationParameters parameters)
         {
-            var currentPage = NavigationHelper.GetCurrentPage();
+            var currentPage = _dataAccess.GetCurrentPage();
             // OpcoesDisponiveis is a '|'-separated list of feature codes. Each block below is
             // shown only when its exact code is in the list. For example, "Faturas|Lim.Mes" shows
             // the invoice and the monthly limit.
@@ -243,7 +243,7 @@ namespace GarroLor.ViewModels
                         var loginParam = parameters.GetValue<Login>("login");
                         var succesfullLogin = parameters.GetValue<bool>("logged");
                         var mensagem = parameters.ContainsKey("mensagem") ? parameters.GetValue<string>("mensagem") : "";
-                        if (succesfullLogin) Commom.GreenToast(mensagem, "Acesso realizado com sucesso.", duration: 02);
+                        if (succesfullLogin) Commom.GreenToast(mensagem, "Acesso realizado com sucesso.", tamanho: 02);
                     }
                 }
 
@@ -266,15 +266,15 @@ namespace GarroLor.ViewModels
                         // Coming from the saved-cards list, the stored login is marked as saved
                         // and updated with the current server URL, so the next automatic login
                         // uses it.
-                        if (currentPage.Contains("savedcardsList") && NavigationHelper.Exists(Acesso.Cliente.Cartao.Numero, Acesso.Cliente.Cartao.Senha))
+                        if (currentPage.Contains("savedcardsList") && _dataAccess.Exists(Acesso.Cliente.Cartao.Numero, Acesso.Cliente.Cartao.Senha))
                         {
-                            _login = NavigationHelper.GetLogin(Acesso.Cliente.Cartao.Numero, Acesso.Cliente.Cartao.Senha);
+                            _login = _dataAccess.GetLogin(Acesso.Cliente.Cartao.Numero, Acesso.Cliente.Cartao.Senha);
                             if (!_login.Saved)
                             {
                                 _login.Saved = true;
                             }
                             _login.Url = Acesso.Configuracao.Url;
-                            NavigationHelper.UpdateLogin(_login);
+                            _dataAccess.UpdateLogin(_login);
                         }
                     }
 
@@ -388,7 +388,7 @@ namespace GarroLor.ViewModels
             // only runs on Android.
             if (currentPage == "manual_login" && Device.RuntimePlatform == "iOS")
             {
-                Commom.GreenToast(Acesso.Cliente.Status.Mensagem, "Acesso realizado com sucesso.", duration: 02);
+                Commom.GreenToast(Acesso.Cliente.Status.Mensagem, "Acesso realizado com sucesso.", tamanho: 02);
             }
 
             // Alerts are shown only when the client has no acceptance PDF file name, so the PDF
@@ -402,7 +402,7 @@ namespace GarroLor.ViewModels
             // these pages. The page checks in this method and in ShowAlerts use substring matches.
             if (!currentPage.Contains("paymentcards") && !currentPage.Contains("invoices") && !currentPage.Contains("lastentries") && !currentPage.Contains("points") && !currentPage.Contains("stores_filter") && !currentPage.Contains("contact") && !currentPage.Contains("otherservices") && !currentPage.Contains("otherservicesCVia") && !currentPage.Contains("otherservicesBconta") && !currentPage.Contains("otherservicesAVenc") && !currentPage.Contains("otherservicesAPwd1") && !currentPage.Contains("otherservicesFParc") && !currentPage.Contains("otherservicesFDig") && !currentPage.Contains("otherservicesAComp") && !currentPage.Contains("otherservicesSMS") && !currentPage.Contains("otherservicesDVia") && !currentPage.Contains("otherservicesBconta") && !currentPage.Contains("otherservicesStartBarCode") && !currentPage.Contains("otherservicesPayBarCode") && !currentPage.Contains("otherservicesStartPix") && !currentPage.Contains("otherservicesEffectPix") && !currentPage.Contains("walletPage") && !currentPage.Contains("otherservicesPixConfirmation"))
             {
-                NavigationHelper.SetCurrentPage("greeting");
+                _dataAccess.SetCurrentPage("greeting");
             }
         }
 
@@ -718,7 +718,7 @@ namespace GarroLor.ViewModels
         {
             Commom.Vibrate(500);
 
-            NavigationHelper.DeleteLogin();
+            _dataAccess.DeleteLogin();
 
             var navParam = new NavigationParameters
             {
@@ -868,7 +868,7 @@ namespace GarroLor.ViewModels
                 }
                 else
                 {
-                    Commom.RedToast(Alertas.Status.Mensagem, "Não foi possível recuperar os alertas.", duration: 02);
+                    Commom.RedToast(Alertas.Status.Mensagem, "Não foi possível recuperar os alertas.", tamanho: 02);
                 }
             }
             catch (AggregateException ex)
@@ -912,7 +912,7 @@ namespace GarroLor.ViewModels
                         exceptionMsg = "Cartão inválido";
                     }
 
-                    NavigationHelper.DeleteLogin(login);
+                    _dataAccess.DeleteLogin(login);
                     throw new ArgumentException(exceptionMsg);
                 }
             }

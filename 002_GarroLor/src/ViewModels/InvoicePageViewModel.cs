@@ -6,14 +6,14 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using Acr.UserDialogs;
 using GarroLor.Classes;
-using GarroLor.Custom.Util;
+using static GarroLor.Custom.Util;
 using GarroLor.Interfaces;
 using GarroLor.Models;
 using Prism.Events;
 using Prism.Navigation;
 using Prism.Services;
 using Xamarin.Forms;
-using GarroLor.Models.MensagemErro;
+using static GarroLor.Models.MensagemErro;
 
 namespace GarroLor.ViewModels
 {
@@ -229,7 +229,7 @@ namespace GarroLor.ViewModels
 		/// </summary>
 		public override void OnNavigatedTo(INavigationParameters parameters)
 		{
-			Application.Current.SetCurrentPage("invoice");
+			_dataAccess.SetCurrentPage("invoice");
 
 			if (parameters.ContainsKey("fatura"))
 			{
@@ -322,7 +322,7 @@ namespace GarroLor.ViewModels
 				{
 					// The loading dialog is disposed before the status is read, so toasts never
 					// appear under it.
-					using (UserDialogs.Instance.Loading(mensagemCarregando, null, null, true))
+					using (UserDialogs.Instance.Loading(_loadingMessage, null, null, true))
 					{
 						try
 						{

@@ -5,10 +5,9 @@ using System.Linq;
 using System.Threading.Tasks;
 using Acr.UserDialogs;
 using GarroLor.Classes;
-using GarroLor.Custom.Util;
+using static GarroLor.Custom.Util;
 using GarroLor.Models;
-using GarroLor.Models.MensagemErro;
-using GarroLor.Modules.Main.UI.Views;
+using static GarroLor.Models.MensagemErro;
 using Prism.Navigation;
 using Prism.Services;
 using Syncfusion.ListView.XForms;
@@ -116,7 +115,7 @@ namespace GarroLor.ViewModels
 
 		public void OnActiveTabChangedAsync()
 		{
-			var currentPage = Application.Current.GetCurrentPage();
+			var currentPage = _dataAccess.GetCurrentPage();
 
 			if (!currentPage.Contains("paymentcard_menu")
 				&& !currentPage.Contains("invoices_menu")
@@ -131,7 +130,7 @@ namespace GarroLor.ViewModels
 		{
 			try
 			{
-				Application.Current.SetCurrentPage("invoices");
+				_dataAccess.SetCurrentPage("invoices");
 				Cliente = Models.Acesso.Cliente;
 				Configuracao = Models.Acesso.Configuracao;
 
@@ -154,7 +153,7 @@ namespace GarroLor.ViewModels
 					// retry.
 					if (FaturasCollection == null)
 					{
-						using (UserDialogs.Instance.Loading(mensagemCarregando, null, null, true))
+						using (UserDialogs.Instance.Loading(_loadingMessage, null, null, true))
 						{
 							try
 							{

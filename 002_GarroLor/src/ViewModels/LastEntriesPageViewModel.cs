@@ -1,8 +1,8 @@
 using Acr.UserDialogs;
 using GarroLor.Classes;
-using GarroLor.Custom.Util;
+using static GarroLor.Custom.Util;
 using GarroLor.Models;
-using GarroLor.Models.MensagemErro;
+using static GarroLor.Models.MensagemErro;
 using GarroLor.Services;
 using Prism;
 using Prism.Navigation;
@@ -77,7 +77,7 @@ namespace GarroLor.ViewModels
 
         public void OnActiveTabChangedAsync()
         {
-            var _currentPage = Classes.CurrentPageTracker.GetCurrentPage();
+            var _currentPage = _dataAccess.GetCurrentPage();
 
             // A reload happens only when the current page name contains none of these menu or
             // greeting markers. Becoming active after one of those pages does not reload.
@@ -96,7 +96,7 @@ namespace GarroLor.ViewModels
         {
             // The current page is marked before loading, so later tab changes see this page as the
             // one in view.
-            Classes.CurrentPageTracker.SetCurrentPage("lastentries");
+            _dataAccess.SetCurrentPage("lastentries");
             Cliente = Acesso.Cliente;
             Configuracao = Acesso.Configuracao;
             ObterUltimosLancamentos();
@@ -113,7 +113,7 @@ namespace GarroLor.ViewModels
                     // been filled, returning to the tab reuses it and never refreshes.
                     if (UltimosLancamentosCollection == null)
                     {
-                        using (UserDialogs.Instance.Loading(_pleaseWaitTitle))
+                        using (UserDialogs.Instance.Loading(_loadingMessage))
                         {
                             try
                             {

@@ -6,9 +6,8 @@ using System.Windows.Input;
 using Xamarin.Forms;
 using Xamarin.Essentials;
 
-using GarroLor.Exceptions.ManagerExceptions;
 using GarroLor.Models;
-using GarroLor.Models.MensagemErro;
+using static GarroLor.Models.MensagemErro;
 using GarroLor.Resources;
 
 using Prism.AppModel;
@@ -105,16 +104,16 @@ namespace GarroLor.ViewModels
         {
             if (parameters.ContainsKey("digitalprint"))
             {
-                _appManager.SetCurrentPage("digitalprint");
+                _dataAccess.SetCurrentPage("digitalprint");
             }
             else
             {
-                _appManager.SetCurrentPage("dynamic_login");
+                _dataAccess.SetCurrentPage("dynamic_login");
             }
 
             if(parameters.ContainsKey("addnewcard"))
             {
-                _ = Classes.Commom.Alert("Atenção", "Você pode informar um novo cartão ou repetir um dos cartões que já constam cadastrados no aplicativo.\n\nSerá feito o reparo do cartão, caso o mesmo apresente algum problema de acesso.\n\nA opção 'Mantenha-me Conectado' ficará habilitada e não poderá ser modificada nesse momento.");
+                Classes.Commom.Alert("Atenção", "Você pode informar um novo cartão ou repetir um dos cartões que já constam cadastrados no aplicativo.\n\nSerá feito o reparo do cartão, caso o mesmo apresente algum problema de acesso.\n\nA opção 'Mantenha-me Conectado' ficará habilitada e não poderá ser modificada nesse momento.");
 
                 RememberLoginStatus = true;
                 RememberLoginStatusEnabled = false;
@@ -122,7 +121,7 @@ namespace GarroLor.ViewModels
             }
             else if(parameters.ContainsKey("deleteallcards"))
             {
-                _ = Classes.Commom.Alert("Atenção", "Todos os cartões salvos anteriormente, foram removidos.\n\nInforme um novo número de cartão e senha.");
+                Classes.Commom.Alert("Atenção", "Todos os cartões salvos anteriormente, foram removidos.\n\nInforme um novo número de cartão e senha.");
 
                 RememberLoginStatus = false;
                 RememberLoginStatusEnabled = true;
@@ -151,7 +150,7 @@ namespace GarroLor.ViewModels
             }
             else if(parameters.ContainsKey("hard"))
             {
-                _appManager.DeleteLogin();
+                _dataAccess.DeleteLogin();
 
                 Cartao.Numero = string.Empty;
                 Cartao.NumeroReduzido = string.Empty;
@@ -250,7 +249,7 @@ namespace GarroLor.ViewModels
 
         private async void Login()
         {
-            _appManager.SetCurrentPage("manual_login");
+            _dataAccess.SetCurrentPage("manual_login");
 
             if (Classes.Commom.DoIHaveConnection())
             {
@@ -299,15 +298,15 @@ namespace GarroLor.ViewModels
                                     {
                                         if (_recadastramentoCartao)
                                         {
-                                            _login = _appManager.GetLogin(Models.Acesso.Cliente.Cartao.Numero);
+                                            _login = _dataAccess.GetLogin(Models.Acesso.Cliente.Cartao.Numero);
 
                                             if (_login != null)
                                             {
-                                                _appManager.DeleteLogin(_login);
+                                                _dataAccess.DeleteLogin(_login);
                                             }
                                         }
 
-                                        if (_appManager.GetCount() == 0)
+                                        if (_dataAccess.GetCount() == 0)
                                         {
                                             _login = new DatabaseModels.Login
                                             {
@@ -320,13 +319,13 @@ namespace GarroLor.ViewModels
                                                 Saved = true
                                             };
 
-                                            _appManager.InsertLogin(_login);
+                                            _dataAccess.InsertLogin(_login);
                                         }
                                         else
                                         {
-                                            if (_appManager.Exists(Models.Acesso.Cliente.Cartao.Numero, Models.Acesso.Cliente.Cartao.Senha))
+                                            if (_dataAccess.Exists(Models.Acesso.Cliente.Cartao.Numero, Models.Acesso.Cliente.Cartao.Senha))
                                             {
-                                                _login = _appManager.GetLogin(Models.Acesso.Cliente.Cartao.Numero, Models.Acesso.Cliente.Cartao.Senha);
+                                                _login = _dataAccess.GetLogin(Models.Acesso.Cliente.Cartao.Numero, Models.Acesso.Cliente.Cartao.Senha);
 
                                                 if (!_login.Saved)
                                                 {
@@ -335,14 +334,14 @@ namespace GarroLor.ViewModels
 
                                                 _login.Url = Models.Acesso.Configuracao.Url;
 
-                                                _appManager.UpdateLogin(_login);
+                                                _dataAccess.UpdateLogin(_login);
                                             }
                                             else
                                             {
                                                 int num = 0;
 
-                                                int numCardsByNumber = _appManager.GetNumCardsByNumber(Models.Acesso.Cliente.Cartao.Numero);
-                                                int numCardsByName = _appManager.GetNumCardsByName(Models.Acesso.Configuracao.Bandeira);
+                                                int numCardsByNumber = _dataAccess.GetNumCardsByNumber(Models.Acesso.Cliente.Cartao.Numero);
+                                                int numCardsByName = _dataAccess.GetNumCardsByName(Models.Acesso.Configuracao.Bandeira);
 
                                                 if (numCardsByNumber > 0)
                                                 {
@@ -367,7 +366,7 @@ namespace GarroLor.ViewModels
                                                     Saved = true
                                                 };
 
-                                                _appManager.InsertLogin(_login);
+                                                _dataAccess.InsertLogin(_login);
                                             }
                                         }
 
@@ -382,9 +381,9 @@ namespace GarroLor.ViewModels
                                 }
                                 else
                                 {
-                                    if (_appManager.Exists(Models.Acesso.Cliente.Cartao.Numero, Models.Acesso.Cliente.Cartao.Senha))
+                                    if (_dataAccess.Exists(Models.Acesso.Cliente.Cartao.Numero, Models.Acesso.Cliente.Cartao.Senha))
                                     {
-                                        _login = _appManager.GetLogin(Models.Acesso.Cliente.Cartao.Numero, Models.Acesso.Cliente.Cartao.Senha);
+                                        _login = _dataAccess.GetLogin(Models.Acesso.Cliente.Cartao.Numero, Models.Acesso.Cliente.Cartao.Senha);
 
                                         if (_login == null)
                                         {
@@ -399,21 +398,21 @@ namespace GarroLor.ViewModels
                                                 Saved = false
                                             };
 
-                                            _appManager.InsertLogin(_login);
+                                            _dataAccess.InsertLogin(_login);
                                         }
                                         else
                                         {
                                             _login.Url = Models.Acesso.Configuracao.Url;
 
-                                            _appManager.UpdateLogin(_login);
+                                            _dataAccess.UpdateLogin(_login);
                                         }
                                     }
                                     else
                                     {
                                         int num = 0;
 
-                                        int numCardsByNumber = _appManager.GetNumCardsByNumber(Models.Acesso.Cliente.Cartao.Numero);
-                                        int numCardsByName = _appManager.GetNumCardsByName(Models.Acesso.Configuracao.Bandeira);
+                                        int numCardsByNumber = _dataAccess.GetNumCardsByNumber(Models.Acesso.Cliente.Cartao.Numero);
+                                        int numCardsByName = _dataAccess.GetNumCardsByName(Models.Acesso.Configuracao.Bandeira);
 
                                         if (numCardsByNumber > 0)
                                         {
@@ -438,7 +437,7 @@ namespace GarroLor.ViewModels
                                             Saved = false
                                         };
 
-                                        _appManager.InsertLogin(_login);
+                                        _dataAccess.InsertLogin(_login);
                                     }
 
                                     Models.Acesso.Cliente.Cartao.NomeInterno = _login.Nome;
@@ -478,7 +477,7 @@ namespace GarroLor.ViewModels
                     _sqlLiteConnection.DropTable<DatabaseModels.Login>();
                     _sqlLiteConnection.CreateTable<DatabaseModels.Login>(SQLite.CreateFlags.AutoIncPK);
 
-                    _appManager.InsertLogin(_login);
+                    _dataAccess.InsertLogin(_login);
 
                     ExecuteLogin(_login);
                 }
@@ -506,7 +505,7 @@ namespace GarroLor.ViewModels
                 { "login", null }
             };
 
-            if (_appManager.GetCount() <= 1)
+            if (_dataAccess.GetCount() <= 1)
             {
                 await _navigationService.NavigateAsync("app:///NavigationPage/LoginPage", parameters);
             }
@@ -528,7 +527,7 @@ namespace GarroLor.ViewModels
                 { "login", null }
             };
 
-            if (_appManager.GetCount() <= 1)
+            if (_dataAccess.GetCount() <= 1)
             {
                 await _navigationService.NavigateAsync("app:///NavigationPage/LoginPage", parameters);
             }
@@ -666,7 +665,7 @@ namespace GarroLor.ViewModels
                         ? Models.Acesso.Cliente.Status.Mensagem
                         : "Cartão inválido";
 
-                    _appManager.DeleteLogin(login);
+                    _dataAccess.DeleteLogin(login);
 
                     throw new ArgumentException(message);
                 }

@@ -9,7 +9,8 @@ using Prism.Navigation;
 using Xamarin.Forms.Maps;
 using GarroLor.Classes;
 using Plugin.Geolocator.Abstractions;
-using GarroLor.Models.MensagemErro;
+using Position = Xamarin.Forms.Maps.Position;
+using static GarroLor.Models.MensagemErro;
 using Acr.UserDialogs;
 
 namespace GarroLor.ViewModels

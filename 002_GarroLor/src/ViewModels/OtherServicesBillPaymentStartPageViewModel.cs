@@ -2,7 +2,7 @@ using Acr.UserDialogs;
 using GarroLor.Classes;
 using GarroLor.Interfaces;
 using GarroLor.Models;
-using GarroLor.Models.MensagemErro;
+using static GarroLor.Models.MensagemErro;
 using Plugin.Permissions;
 using Plugin.Permissions.Abstractions;
 using Prism.Commands;
@@ -59,7 +59,7 @@ namespace GarroLor.ViewModels
 
         public override void OnNavigatedTo(INavigationParameters parameters)
         {
-            TrackingHelper.SetCurrentPage("otherservicesStartBarCode");
+            _dataAccess.SetCurrentPage("otherservicesStartBarCode");
         }
 
         /// <summary>
@@ -117,7 +117,7 @@ namespace GarroLor.ViewModels
                     return;
                 }
 
-                using (UserDialogs.Instance.Loading(LoadingMessage))
+                using (UserDialogs.Instance.Loading(_loadingMessage))
                 {
                     await Task.Delay(1000);
                                       
@@ -155,7 +155,7 @@ namespace GarroLor.ViewModels
         {       
             try
             {
-                using (UserDialogs.Instance.Loading(LoadingMessage))
+                using (UserDialogs.Instance.Loading(_loadingMessage))
                 {
                     CodigoBarras = await DependencyService.Get<IQrBarcodeScanning>().ScanAsync(true);
 
@@ -176,7 +176,7 @@ namespace GarroLor.ViewModels
 
                         if (boleto != null && boleto.Status.Codigo == "0")
                         {
-                            using (UserDialogs.Instance.Loading(LoadingMessage))
+                            using (UserDialogs.Instance.Loading(_loadingMessage))
                             {
                                 var navigationParams = new NavigationParameters
                                 {

@@ -5,13 +5,12 @@ using Prism.Navigation;
 using Prism.Services;
 using GarroLor.Classes;
 using GarroLor.Models;
-using GarroLor.Models.Acesso;
-using GarroLor.Models.MensagemErro;
+using static GarroLor.Models.Acesso;
+using static GarroLor.Models.MensagemErro;
 using Xamarin.Forms;
 using Acr.UserDialogs;
 using Xamarin.Essentials;
-using GarroLor.Custom.Util;
-using GarroLor.Views.OtherServices;
+using static GarroLor.Custom.Util;
 
 namespace GarroLor.ViewModels
 {
@@ -115,7 +114,8 @@ namespace GarroLor.ViewModels
         /// </summary>
         public override void OnNavigatedTo(INavigationParameters parameters)
         {
-            ConfigCurrentPage.SetCurrentPage("otherservicesBconta");
+            _dataAccess.SetCurrentPage("otherservicesBconta");
+            Cliente = Acesso.Cliente;
             SetControls(Cliente.Conta.StatusConta);             // Seta Status da Conta ao entrar o tela
         }
 
@@ -156,7 +156,7 @@ namespace GarroLor.ViewModels
                     {
                         if (Commom.DoIHaveConnection())
                         {
-                            using (UserDialogs.Instance.Loading(homePageTitle))
+                            using (UserDialogs.Instance.Loading(_loadingMessage))
                             {
                                 try
                                 {
@@ -198,7 +198,7 @@ namespace GarroLor.ViewModels
                 {
                     if (Commom.DoIHaveConnection())
                     {
-                        using (UserDialogs.Instance.Loading(homePageTitle))
+                        using (UserDialogs.Instance.Loading(_loadingMessage))
                         {
                             try
                             {

@@ -1,8 +1,8 @@
 using GarroLor.Classes;
-using GarroLor.Custom.Util;
+using static GarroLor.Custom.Util;
 using GarroLor.Models;
-using GarroLor.Models.Acesso;
-using GarroLor.Models.MensagemErro;
+using static GarroLor.Models.Acesso;
+using static GarroLor.Models.MensagemErro;
 using Prism.Navigation;
 using Prism.Services;
 using System;
@@ -85,7 +85,8 @@ namespace GarroLor.ViewModels
 
         public override void OnNavigatedTo(INavigationParameters parameters)
         {
-            ConfigCurrentPage.SetCurrentPage("otherservicesCVia");
+            _dataAccess.SetCurrentPage("otherservicesCVia");
+            Cliente = Acesso.Cliente;
 
             // With no copies left, only a fresh navigation (NavigationMode.New) shows the alert. A
             // null parameters value comes from the re-entry after a cancellation and just

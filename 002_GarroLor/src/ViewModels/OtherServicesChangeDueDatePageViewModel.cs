@@ -1,8 +1,8 @@
 using GarroLor.Classes;
-using GarroLor.Custom.Util;
+using static GarroLor.Custom.Util;
 using GarroLor.Models;
-using GarroLor.Models.Acesso;
-using GarroLor.Models.MensagemErro;
+using static GarroLor.Models.Acesso;
+using static GarroLor.Models.MensagemErro;
 using Prism.Commands;
 using Prism.Navigation;
 using Prism.Services;
@@ -58,7 +58,7 @@ namespace GarroLor.ViewModels
 
         public override void OnNavigatedTo(INavigationParameters parameters)
         {
-            ConfigCurrentPage.SetCurrentPage("otherservicesAVenc");
+            _dataAccess.SetCurrentPage("otherservicesAVenc");
             ObterVencimentos();
         }
 
@@ -72,7 +72,7 @@ namespace GarroLor.ViewModels
                     // reuses the loaded collection and shows no dialogs.
                     if (VencimentosCollection == null)
                     {
-                        using (UserDialogs.Instance.Loading(homePageTitle))
+                        using (UserDialogs.Instance.Loading(_loadingMessage))
                         {
                             try
                             {

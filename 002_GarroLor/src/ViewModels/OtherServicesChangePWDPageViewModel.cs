@@ -2,10 +2,10 @@ using System;
 using System.Collections.ObjectModel;
 using System.Windows.Input;
 using GarroLor.Classes;
-using GarroLor.Custom.Util;
+using static GarroLor.Custom.Util;
 using GarroLor.Models;
-using GarroLor.Models.Acesso;
-using GarroLor.Models.MensagemErro;
+using static GarroLor.Models.Acesso;
+using static GarroLor.Models.MensagemErro;
 using Prism.Navigation;
 using Prism.Services;
 using Prism.Commands;
@@ -67,7 +67,8 @@ namespace GarroLor.ViewModels
 
         public override void OnNavigatedTo(INavigationParameters parameters)
         {
-            ConfigCurrentPage.SetCurrentPage("otherservicesAPwd1");
+            _dataAccess.SetCurrentPage("otherservicesAPwd1");
+            Cliente = Acesso.Cliente;
 
             if (Cliente.CartoesCliente.Cartoes.Count > 0)
             {

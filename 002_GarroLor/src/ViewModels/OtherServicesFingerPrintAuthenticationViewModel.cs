@@ -60,7 +60,7 @@ namespace GarroLor.ViewModels
 
         public override void OnNavigatedTo(INavigationParameters parameters)
         {
-            _database.SetCurrentPage("otherservicesadigital");
+            _dataAccess.SetCurrentPage("otherservicesadigital");
 
             // A missing "Biometria" key reads as false, so removing the key and storing false both
             // mean off.
@@ -166,7 +166,7 @@ namespace GarroLor.ViewModels
                 case FingerprintAvailability.Available:
                     // Every saved login must be set to automatic connection; one that is not turns
                     // biometrics off and leaves the page.
-                    foreach (var item in _database.GetSavedLoginsList())
+                    foreach (var item in _dataAccess.GetSavedLoginsList())
                     {
                         if (!item.Saved)
                         {

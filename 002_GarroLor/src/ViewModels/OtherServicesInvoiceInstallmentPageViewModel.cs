@@ -4,7 +4,7 @@ using Prism.Navigation;
 using Prism.Services;
 using GarroLor.Classes;
 using GarroLor.Models;
-using GarroLor.Models.MensagemErro;
+using static GarroLor.Models.MensagemErro;
 using System.Collections.Generic;
 using System.Linq;
 using System.Collections.ObjectModel;
@@ -55,7 +55,7 @@ namespace GarroLor.ViewModels
 
         public override void OnNavigatedTo(INavigationParameters parameters)
         {
-            _database.SetCurrentPage("otherservicesFParc");
+            _dataAccess.SetCurrentPage("otherservicesFParc");
             // Not awaited; loading runs in the background after navigation.
             ObterParcelamentos();
         }
@@ -70,7 +70,7 @@ namespace GarroLor.ViewModels
                     // list.
                     if (ParcelamentosCollection == null)
                     {
-                        using (UserDialogs.Instance.Loading(loadingMessage))
+                        using (UserDialogs.Instance.Loading(_loadingMessage))
                         {
                             try
                             {

@@ -7,7 +7,7 @@ using Prism.Navigation;
 using Prism.Services;
 using GarroLor.Classes;
 using GarroLor.Models;
-using GarroLor.Models.MensagemErro;
+using static GarroLor.Models.MensagemErro;
 
 namespace GarroLor.ViewModels
 {
@@ -87,7 +87,7 @@ namespace GarroLor.ViewModels
 
         public override void OnNavigatedTo(INavigationParameters parameters)
         {
-            _database.SetCurrentPage("otherservicesFDig");
+            _dataAccess.SetCurrentPage("otherservicesFDig");
 
             // Server codes map to button indexes: "1" gives 0, "2" gives 1, "3" gives 2, "9" gives
             // 3. Any other code falls back to post.

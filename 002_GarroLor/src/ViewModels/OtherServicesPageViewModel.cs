@@ -45,7 +45,7 @@ namespace GarroLor.ViewModels
 
         public override void OnNavigatedTo(INavigationParameters parameters)
         {
-            _database.SetCurrentPage("otherservices");
+            _dataAccess.SetCurrentPage("otherservices");
         }
     }
 }

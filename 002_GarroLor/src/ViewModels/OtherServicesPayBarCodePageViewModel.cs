@@ -6,7 +6,7 @@ using Prism.Services;
 using GarroLor.Classes;
 using GarroLor.Models;
 using GarroLor.Services;
-using GarroLor.Models.MensagemErro;
+using static GarroLor.Models.MensagemErro;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 
@@ -118,14 +118,14 @@ namespace GarroLor.ViewModels
         /// </summary>
         public override async void OnNavigatedTo(INavigationParameters parameters)
         {
-            _database.SetCurrentPage("otherservicesPayBarCode");
+            _dataAccess.SetCurrentPage("otherservicesPayBarCode");
             try
             {
                 if (parameters.ContainsKey("boleto"))
                 {
                     Boleto = parameters.GetValue<Boleto>("boleto");
 
-                    using (UserDialogs.Instance.Loading(loadingMessage))
+                    using (UserDialogs.Instance.Loading(_loadingMessage))
                     {
                         ValorOriginalFormatado = FormataStringDecimal(Boleto.ValorBoletoOriginal);
                         ValorDescontoFormatado = FormataStringDecimal(Boleto.ValorDesconto);
@@ -228,7 +228,7 @@ namespace GarroLor.ViewModels
                         CancelText = "Não"
                     }, default(System.Threading.CancellationToken)))
                     {
-                        using (UserDialogs.Instance.Loading(loadingMessage))
+                        using (UserDialogs.Instance.Loading(_loadingMessage))
                         {
                             try
                             {

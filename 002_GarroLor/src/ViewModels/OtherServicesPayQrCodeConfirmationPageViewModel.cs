@@ -1,7 +1,6 @@
 using Acr.UserDialogs;
 using GarroLor.Classes;
 using MagicGradients;
-using OfflineSync;
 using Prism.AppModel;
 using Prism.Ioc;
 using Prism.Modularity;
@@ -107,7 +106,7 @@ namespace GarroLor.ViewModels
         /// </summary>
         public override void OnNavigatedTo(INavigationParameters parameters)
         {
-            AnalyticsHome.SetCurrentPage("otherservicesPayByQrCodeConfirmation");
+            _dataAccess.SetCurrentPage("otherservicesPayByQrCodeConfirmation");
 
             try
             {

@@ -3,7 +3,6 @@ using GarroLor.Classes;
 using GarroLor.Interfaces;
 using GarroLor.Models;
 using MagicGradients;
-using OfflineSync;
 using Prism.AppModel;
 using Prism.Ioc;
 using Prism.Modularity;
@@ -153,7 +152,7 @@ namespace GarroLor.ViewModels
         /// </summary>
         public override void OnNavigatedTo(INavigationParameters parameters)
         {
-            AnalyticsHome.SetCurrentPage("otherservicesPayByQrCode");
+            _dataAccess.SetCurrentPage("otherservicesPayByQrCode");
             try
             {              
                 // ScanQrCode is async void, so exceptions thrown after its first await do not
@@ -169,7 +168,7 @@ namespace GarroLor.ViewModels
 
         async void ScanQrCode()
         {
-            using (UserDialogs.Instance.Loading(ConstantsPortuguese.PleaseWait))
+            using (UserDialogs.Instance.Loading(_loadingMessage))
             {
                 var qrCode = DependencyService.Get<IQrBarcodeScanning>();
                 var result = await qrCode.ScanAsync(false);
@@ -207,7 +206,7 @@ namespace GarroLor.ViewModels
                         if (Loja.Status.Codigo == "0")
                         {
                             LojaFormatada = Loja.Nome + "\n(" + Loja.Cnpj + ")";
-                            using (UserDialogs.Instance.Loading(ConstantsPortuguese.PleaseWait))
+                            using (UserDialogs.Instance.Loading(_loadingMessage))
                             {
                                 // A complete code fixes value and instalments, so both fields are
                                 // locked after confirmation; otherwise the user picks them.
@@ -330,7 +329,7 @@ namespace GarroLor.ViewModels
                     // Cleared first so the picker shows no stale options while loading.
                     ParcelamentosCollection = null;
 
-                    using (UserDialogs.Instance.Loading(ConstantsPortuguese.PleaseWait))
+                    using (UserDialogs.Instance.Loading(_loadingMessage))
                     {
                         try
                         {
@@ -460,7 +459,7 @@ namespace GarroLor.ViewModels
                             // at the end whether the request succeeded or failed.
                             CanSearch = false;
 
-                            using (UserDialogs.Instance.Loading(ConstantsPortuguese.PleaseWait))
+                            using (UserDialogs.Instance.Loading(_loadingMessage))
                             {
                                 try
                                 {

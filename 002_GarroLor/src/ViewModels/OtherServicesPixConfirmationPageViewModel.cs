@@ -11,7 +11,6 @@ using System;
 using System.Windows.Input;
 using Xamarin.Essentials;
 using Xamarin.Forms;
-using OfflineSync;
 
 namespace GarroLor.ViewModels
 {
@@ -104,7 +103,7 @@ namespace GarroLor.ViewModels
         /// </summary>
         public override async void OnNavigatedTo(INavigationParameters parameters)
         {
-            AnalyticsHome.SetCurrentPage("otherservicesPixConfirmation");
+            _dataAccess.SetCurrentPage("otherservicesPixConfirmation");
             try
             {
                 if (parameters.ContainsKey("comprovante"))

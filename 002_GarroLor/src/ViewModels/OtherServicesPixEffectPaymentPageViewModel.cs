@@ -91,7 +91,7 @@ namespace GarroLor.ViewModels
 
         public override async void OnNavigatedTo(INavigationParameters parameters)
         {
-            _appManager.SetCurrentPage("otherservicesEffectPix");
+            _dataAccess.SetCurrentPage("otherservicesEffectPix");
             try
             {
                 if (parameters.ContainsKey("pix"))
@@ -156,7 +156,7 @@ namespace GarroLor.ViewModels
 
                     if (isOk)
                     {
-                        using (UserDialogs.Instance.Loading(LoadingText))
+                        using (UserDialogs.Instance.Loading(_loadingMessage))
                         {
                             try
                             {

@@ -56,7 +56,7 @@ namespace GarroLor.ViewModels
 
         public override void OnNavigatedTo(INavigationParameters parameters)
         {
-            _appManager.SetCurrentPage("otherservicesStartPix");
+            _dataAccess.SetCurrentPage("otherservicesStartPix");
         }
 
         /// <summary>
@@ -91,7 +91,7 @@ namespace GarroLor.ViewModels
 
             TipoChavePix tipochave = _chavePixEntry.IdentificarTipoChaveFormatada(ChavePix);
 
-            using (UserDialogs.Instance.Loading(LoadingText))
+            using (UserDialogs.Instance.Loading(_loadingMessage))
             {
                 await Task.Delay(500); //loading fake 'loading'
 

@@ -56,11 +56,11 @@ namespace GarroLor.ViewModels
 
         public override void OnNavigatedTo(INavigationParameters parameters)
         {
-            _appManager.SetCurrentPage("paymentproofs");
+            _dataAccess.SetCurrentPage("paymentproofs");
 
             // Receipts are filtered by the logged-in client's card number; this assumes
             // Acesso.Cliente is set.
-            var listaComprovantes = _appManager.GetComprovantes(Acesso.Cliente.Cartao.Numero);
+            var listaComprovantes = _dataAccess.GetComprovantes(Acesso.Cliente.Cartao.Numero);
 
             // An empty list shows an alert and goes back instead of showing an empty page.
             if (listaComprovantes.Count > 0)

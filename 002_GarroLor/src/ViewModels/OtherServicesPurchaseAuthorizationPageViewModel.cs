@@ -1,8 +1,8 @@
 using Acr.UserDialogs;
 using GarroLor.Classes;
-using GarroLor.Custom.Util;
+using static GarroLor.Custom.Util;
 using GarroLor.Models;
-using GarroLor.Models.MensagemErro;
+using static GarroLor.Models.MensagemErro;
 using Prism.Commands;
 using Prism.Navigation;
 using Prism.Services;
@@ -181,8 +181,8 @@ namespace GarroLor.ViewModels
 
         public override void OnNavigatedTo(INavigationParameters parameters)
         {
-            PageTracker.SetCurrentPage("otherservicesAComp");
-            PageTracker.GetCurrentPage();
+            _dataAccess.SetCurrentPage("otherservicesAComp");
+            _dataAccess.GetCurrentPage();
         }
 
         /// <summary>

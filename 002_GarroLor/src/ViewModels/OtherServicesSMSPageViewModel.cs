@@ -1,6 +1,6 @@
 using Acr.UserDialogs;
 using GarroLor.Classes;
-using GarroLor.Custom.Util;
+using static GarroLor.Custom.Util;
 using GarroLor.Models;
 using Prism.Common;
 using Prism.Navigation;
@@ -9,7 +9,7 @@ using System;
 using System.Windows.Input;
 using Xamarin.Forms;
 using Plugin.InputKit.Shared.Controls;
-using GarroLor.Models.MensagemErro;
+using static GarroLor.Models.MensagemErro;
 using static GarroLor.Models.Acesso;
 
 namespace GarroLor.ViewModels
@@ -83,7 +83,7 @@ namespace GarroLor.ViewModels
 
         public override void OnNavigatedTo(INavigationParameters parameters)
         {
-            PageTracker.SetCurrentPage("otherservicesSMS");
+            _dataAccess.SetCurrentPage("otherservicesSMS");
 
             // An unknown or missing value shows "receive" (index 0).
             switch (Cliente.TipoEnvioSMS)

@@ -38,7 +38,7 @@ namespace GarroLor.ViewModels
 
         public override void OnNavigatedTo(INavigationParameters parameters)
         {
-            PageTracker.SetCurrentPage("otherservicessyncronization");
+            _dataAccess.SetCurrentPage("otherservicessyncronization");
         }
 
         private async void SyncronizeNotification(object obj)

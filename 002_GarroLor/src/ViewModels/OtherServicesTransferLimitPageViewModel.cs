@@ -11,7 +11,7 @@ using Xamarin.Forms;
 using static GarroLor.Enum.AppEnumerators;
 using Acr.UserDialogs;
 using GarroLor.Classes;
-using GarroLor.Models.MensagemErro;
+using static GarroLor.Models.MensagemErro;
 
 namespace GarroLor.ViewModels
 {
@@ -19,7 +19,7 @@ namespace GarroLor.ViewModels
     /// Second step of the limit transfer: shows the values already checked on the validate page and
     /// sends the transfer with flag "S".
     /// </summary>
-    public class OtherServicesTransferLimitPageViewModel : ViewModelBase, INotifyPropertyChanged
+    public class OtherServicesTransferLimitPageViewModel : ViewModelBase
     {
         #region Propriedades bindadas à View
 
@@ -75,7 +75,7 @@ namespace GarroLor.ViewModels
 
         public override void OnNavigatedTo(INavigationParameters parameters)
         {
-            AppEssentials.SetCurrentPage("otherservicestransfer");
+            _dataAccess.SetCurrentPage("otherservicestransfer");
             // The "transferencia" parameter must be present, or GetValue returns null and this
             // throws. Valor gets " (Reais)" appended for display, and every later use strips it
             // again.
@@ -116,7 +116,7 @@ namespace GarroLor.ViewModels
                     {
                         // The loading dialog is disposed before any result alert, so the overlay
                         // never covers the alert.
-                        using (UserDialogs.Instance.Loading(Message, null, null, true, null))
+                        using (UserDialogs.Instance.Loading(_loadingMessage, null, null, true, null))
                         {
                             try
                             {

@@ -86,7 +86,7 @@ namespace GarroLor.ViewModels
         /// </summary>
         public override void OnNavigatedTo(INavigationParameters parameters)
         {
-            AppEssentials.SetCurrentPage("otherservicesDVia");
+            _dataAccess.SetCurrentPage("otherservicesDVia");
 
             if (Models.Acesso.Cliente.TipoIdentificacao.Equals(AppEnumerators.TipoIdentificacao.CPF))
             {

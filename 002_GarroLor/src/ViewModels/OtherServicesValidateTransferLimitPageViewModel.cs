@@ -6,7 +6,7 @@ using System;
 using System.ComponentModel;
 using System.Windows.Input;
 using GarroLor.Classes;
-using GarroLor.Models.MensagemErro;
+using static GarroLor.Models.MensagemErro;
 using System.Threading.Tasks;
 using Acr.UserDialogs;
 using Xamarin.Forms;
@@ -17,7 +17,7 @@ namespace GarroLor.ViewModels
     /// First step of the limit transfer: checks the typed fields, asks the service with flag "N",
     /// and on success opens the confirmation page carrying the entered values.
     /// </summary>
-    public class OtherServicesValidateTransferLimitPageViewModel : ViewModelBase, INotifyPropertyChanged
+    public class OtherServicesValidateTransferLimitPageViewModel : ViewModelBase
     {
         #region Propriedades bindadas à View
 
@@ -62,7 +62,7 @@ namespace GarroLor.ViewModels
         /// </summary>
         public override void OnNavigatedTo(INavigationParameters parameters)
         {
-            AppEssentials.SetCurrentPage("otherservicesvalidatetransfer");
+            _dataAccess.SetCurrentPage("otherservicesvalidatetransfer");
 
             if (parameters.ContainsKey("transferencia"))
             {
@@ -135,7 +135,7 @@ namespace GarroLor.ViewModels
                         return;
                     }
 
-                    using (UserDialogs.Instance.Loading(Message, null, null, true, null))
+                    using (UserDialogs.Instance.Loading(_loadingMessage, null, null, true, null))
                     {
                         try
                         {

@@ -1,7 +1,7 @@
 using GarroLor.Classes;
 using GarroLor.Interfaces;
 using GarroLor.Models;
-using GarroLor.Models.MensagemErro;
+using static GarroLor.Models.MensagemErro;
 using Prism.Navigation;
 using Prism.Services;
 using System;
@@ -95,7 +95,7 @@ namespace GarroLor.ViewModels
         public override void OnNavigatedTo(INavigationParameters parameters)
         {
             // When returning from a popup, the load is skipped so the list is not fetched again.
-            if (AppEssentials.GetCurrentPage() != "popup")
+            if (_dataAccess.GetCurrentPage() != "popup")
             {
                 if (parameters != null)
                 {
@@ -112,7 +112,7 @@ namespace GarroLor.ViewModels
                 ObterParcelas();
             }
 
-            AppEssentials.SetCurrentPage("paymentcard");
+            _dataAccess.SetCurrentPage("paymentcard");
         }
 
         #region Métodos
@@ -156,7 +156,7 @@ namespace GarroLor.ViewModels
             {
                 try
                 {
-                    using (Acr.UserDialogs.UserDialogs.Instance.Loading(Message, null, null, true, null))
+                    using (Acr.UserDialogs.UserDialogs.Instance.Loading(_loadingMessage, null, null, true, null))
                     {
                         try
                         {

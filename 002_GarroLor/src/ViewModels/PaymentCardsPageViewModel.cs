@@ -1,7 +1,7 @@
 using GarroLor.Classes;
-using GarroLor.Custom.Util;
+using static GarroLor.Custom.Util;
 using GarroLor.Models;
-using GarroLor.Models.MensagemErro;
+using static GarroLor.Models.MensagemErro;
 using GarroLor.Resources;
 using Prism.Navigation;
 using Prism.Services;
@@ -110,7 +110,7 @@ namespace GarroLor.ViewModels
         {
             // Activation only reloads when the stored page is none of the listed menu or greeting
             // pages. A null current page throws here.
-            var paginaAtual = _database.GetCurrentPage();
+            var paginaAtual = _dataAccess.GetCurrentPage();
             if (!paginaAtual.Contains("paymentcard_menu") && !paginaAtual.Contains("invoices_menu")
                 && !paginaAtual.Contains("lastentries_menu") && !paginaAtual.Contains("points_menu")
                 && !paginaAtual.Contains("greeting"))
@@ -123,7 +123,7 @@ namespace GarroLor.ViewModels
         {
             // The page name is recorded first, so that the other tabs' activation checks see this
             // page as current.
-            _database.SetCurrentPage("paymentcards");
+            _dataAccess.SetCurrentPage("paymentcards");
             Cliente = Acesso.Cliente;
             Configuracao = Acesso.Configuracao;
             ObterCarnes();

@@ -2,7 +2,7 @@ using GarroLor.Classes;
 using GarroLor.Functions;
 using GarroLor.Loggers;
 using GarroLor.Models;
-using GarroLor.Models.MensagemErro;
+using static GarroLor.Models.MensagemErro;
 using GarroLor.Resources;
 using Prism.Commands;
 using Prism.Navigation;
@@ -45,7 +45,7 @@ namespace GarroLor.ViewModels
 
         public override async void OnNavigatedTo(INavigationParameters parameters)
         {
-            _database.SetCurrentPage("pdfacceptview");
+            _dataAccess.SetCurrentPage("pdfacceptview");
             if (parameters != null)
             {
                 // The file name comes from the logged-in client, not from the parameters. The
@@ -61,7 +61,7 @@ namespace GarroLor.ViewModels
             {
                 // The service file name is stripped from the configured URL to get its base
                 // folder, and the PDF name is appended to it.
-                string _urlReal = Parametros.UrlConfiguracao.Replace("wsInterfaceAtendimento.asmx", "") + urlFatura;
+                string _urlReal = GarroLor.Resources.Resources.Parametros.UrlConfiguracao.Replace("wsInterfaceAtendimento.asmx", "") + urlFatura;
 
                 using (var client = new HttpClient())
                 {
@@ -89,7 +89,7 @@ namespace GarroLor.ViewModels
 
         private string TreatUrl()
         {
-            string urlSemDominio = (Parametros.UrlConfiguracao + Acesso.Cliente.NomeArquivoPdfAceite).Replace("wsInterfaceAtendimento.asmx", string.Empty);
+            string urlSemDominio = (GarroLor.Resources.Resources.Parametros.UrlConfiguracao + Acesso.Cliente.NomeArquivoPdfAceite).Replace("wsInterfaceAtendimento.asmx", string.Empty);
 
             return "https://drive.google.com/viewerng/viewer?embedded=true&url=" + WebUtility.UrlEncode(urlSemDominio);
         }
@@ -134,7 +134,7 @@ namespace GarroLor.ViewModels
         /// </summary>
         private void Reject()
         {
-            var login = _database.GetLogin(Acesso.Cliente.Cartao.Numero, Acesso.Cliente.Cartao.Senha);
+            var login = _dataAccess.GetLogin(Acesso.Cliente.Cartao.Numero, Acesso.Cliente.Cartao.Senha);
 
             var parameters = new NavigationParameters();
             parameters.Add("login", login);

@@ -14,7 +14,7 @@ using Syncfusion.SfPdfViewer.XForms;
 using System.Net.Http;
 using GarroLor.Functions;
 using GarroLor.Models;
-using GarroLor.Models.MensagemErro;
+using static GarroLor.Models.MensagemErro;
 
 namespace GarroLor.ViewModels
 {
@@ -43,7 +43,7 @@ namespace GarroLor.ViewModels
 
         public override void OnNavigatedTo(INavigationParameters parameters) {
             this.CanNavigateOtherService = true;
-            _database.SetCurrentPage("pdfviewer");
+            _dataAccess.SetCurrentPage("pdfviewer");
             if (parameters != null) {
                 // A non-null parameter set without "urlfatura" makes this cast fail. That happens
                 // outside LoadPdf's try block.
@@ -58,7 +58,7 @@ namespace GarroLor.ViewModels
             {
                 // The invoice path is appended to the configured URL after the service file name
                 // is removed, the same way as on the terms screen.
-                string _urlReal = Parametros.UrlConfiguracao.Replace("wsInterfaceAtendimento.asmx", "") + urlFatura;
+                string _urlReal = GarroLor.Resources.Resources.Parametros.UrlConfiguracao.Replace("wsInterfaceAtendimento.asmx", "") + urlFatura;
                 var encodingProvider = new EncodingProvider();
 
                 var jsService = new JsScriptingService();

@@ -1,7 +1,7 @@
 using GarroLor.Classes;
-using GarroLor.Custom.Util;
+using static GarroLor.Custom.Util;
 using GarroLor.Models;
-using GarroLor.Models.MensagemErro;
+using static GarroLor.Models.MensagemErro;
 using GarroLor.Resources;
 using Prism.Navigation;
 using Prism.Services;
@@ -91,7 +91,7 @@ namespace GarroLor.ViewModels
 
         public void OnActiveTabChangedAsync()
         {
-            var paginaAtual = _database.GetCurrentPage();
+            var paginaAtual = _dataAccess.GetCurrentPage();
             // This is the same rule as on the booklets tab: it reloads only when the stored page
             // is none of the menu or greeting pages.
             if (!paginaAtual.Contains("paymentcard_menu") && !paginaAtual.Contains("invoices_menu")
@@ -104,7 +104,7 @@ namespace GarroLor.ViewModels
 
         public override void OnNavigatedTo(INavigationParameters parameters)
         {
-            _database.SetCurrentPage("points");
+            _dataAccess.SetCurrentPage("points");
             Cliente = Acesso.Cliente;
             Configuracao = Acesso.Configuracao;
 

@@ -58,7 +58,7 @@ namespace GarroLor.ViewModels
 
             // The switch/logout entry only shows when at least one saved item is counted; with
             // zero it stays hidden.
-            if (ank.GetCount() == 0)
+            if (_dataAccess.GetCount() == 0)
             {
                 AutomaticVisible = false;
             }
@@ -251,7 +251,7 @@ namespace GarroLor.ViewModels
         //Navegation Commands -----------------------
         private async void Home()
         {
-            ank.SetCurrentPage("home");
+            _dataAccess.SetCurrentPage("home");
             CanNavigateHome = false;
             // The leading "/" resets the navigation stack to the master-detail page instead of
             // pushing onto it.
@@ -261,7 +261,7 @@ namespace GarroLor.ViewModels
 
         private async void PaymentCards()
         {
-            ank.SetCurrentPage("paymentcard_menu");
+            _dataAccess.SetCurrentPage("paymentcard_menu");
             MontarNavegacao("paymentcards");
             NavigationParameters parametros = new NavigationParameters
             {
@@ -276,7 +276,7 @@ namespace GarroLor.ViewModels
 
         private async void Invoices()
         {
-            ank.SetCurrentPage("invoices_menu");
+            _dataAccess.SetCurrentPage("invoices_menu");
             MontarNavegacao("invoices");
 
             NavigationParameters parametros = new NavigationParameters
@@ -290,7 +290,7 @@ namespace GarroLor.ViewModels
 
         private async void LastEntries()
         {
-            ank.SetCurrentPage("lastentries_menu");
+            _dataAccess.SetCurrentPage("lastentries_menu");
             MontarNavegacao("lastentries");
 
             NavigationParameters parametros = new NavigationParameters
@@ -304,7 +304,7 @@ namespace GarroLor.ViewModels
 
         private async void Points()
         {
-            ank.SetCurrentPage("points_menu");
+            _dataAccess.SetCurrentPage("points_menu");
             MontarNavegacao("points");
 
             NavigationParameters parametros = new NavigationParameters
@@ -320,7 +320,7 @@ namespace GarroLor.ViewModels
         {
             String _pageName = string.Empty;
             NavigationParameters parametros = null;
-            ank.SetCurrentPage("stores_menu");
+            _dataAccess.SetCurrentPage("stores_menu");
             // Clients with more stores than the configured threshold get the filter page, and the
             // rest get the plain list with a geolocation check. QtdeLojasFiltro must be an integer
             // string, or Int32.Parse throws.
@@ -346,7 +346,7 @@ namespace GarroLor.ViewModels
 
         private void PayQrCode()
         {
-            ank.SetCurrentPage("payqrcode_menu");
+            _dataAccess.SetCurrentPage("payqrcode_menu");
             // This toggles the Points flag around a call that is not awaited, so the guard is only
             // off for that synchronous call.
             CanNavigatePoints = false;
@@ -356,7 +356,7 @@ namespace GarroLor.ViewModels
 
         private async void PayBarCode()
         {
-            ank.SetCurrentPage("paybarcode_menu");
+            _dataAccess.SetCurrentPage("paybarcode_menu");
             CanNavigateBoleto = false;
             await _navigationService.NavigateAsync("NavigationMenuPage/GreetingPage/OtherServicesBillPaymentStartPage");
             CanNavigateBoleto = true;
@@ -364,7 +364,7 @@ namespace GarroLor.ViewModels
 
         private async void PayPix()
         {
-            ank.SetCurrentPage("paypix_menu");
+            _dataAccess.SetCurrentPage("paypix_menu");
             CanNavigatePix = false;
             await _navigationService.NavigateAsync("NavigationMenuPage/GreetingPage/OtherServicesPixPaymentStartPage");
             CanNavigatePix = true;
@@ -372,7 +372,7 @@ namespace GarroLor.ViewModels
 
         private async void SavedCardsList()
         {
-            List<Cartao> _usedCards = ank.GetSavedCardsList();
+            List<Cartao> _usedCards = _dataAccess.GetSavedCardsList();
             NavigationParameters parametros = new NavigationParameters
             {
                 { "cartoes", _usedCards }
@@ -384,12 +384,12 @@ namespace GarroLor.ViewModels
 
         private void ChangeCard()
         {
-            List<DatabaseModels.Login> _logins = ank.GetSavedLoginsList();
+            List<DatabaseModels.Login> _logins = _dataAccess.GetSavedLoginsList();
             // When exactly one login is saved, switching cards means deleting it and going back to
             // login with a reset stack. Otherwise the user picks from the list of saved logins.
             if (_logins.Count == 1)
             {
-                ank.DeleteLogin();
+                _dataAccess.DeleteLogin();
                 CanNavigateRemoverLogin = false;
                 // NavigateAsync is not awaited, so the CanNavigate flag is restored right away.
                 _navigationService.NavigateAsync("app:///NavigationPage/LoginPage");
@@ -403,7 +403,7 @@ namespace GarroLor.ViewModels
 
         private async void CartaoVirtual()
         {
-            ank.SetCurrentPage("virtualcard_menu");
+            _dataAccess.SetCurrentPage("virtualcard_menu");
             // When biometrics are enabled in Preferences, navigation goes through the fingerprint
             // check. Otherwise the card page opens directly. The "elocard" preference is set on
             // both paths.
@@ -429,7 +429,7 @@ namespace GarroLor.ViewModels
 
         private async void OtherServices()
         {
-            ank.SetCurrentPage("otherservices_menu");
+            _dataAccess.SetCurrentPage("otherservices_menu");
             CanNavigateOtherService = false;
             await _navigationService.NavigateAsync("NavigationMenuPage/GreetingPage/OtherServicesPage");
             CanNavigateOtherService = true;
@@ -437,7 +437,7 @@ namespace GarroLor.ViewModels
 
         private async void FaleConosco()
         {
-            ank.SetCurrentPage("contact_menu");
+            _dataAccess.SetCurrentPage("contact_menu");
             CanNavigateFaleConosco = false;
             await _navigationService.NavigateAsync("NavigationMenuPage/GreetingPage/ContactPage");
             CanNavigateFaleConosco = true;
@@ -447,7 +447,7 @@ namespace GarroLor.ViewModels
         {
             // Looks up the login that matches the current card number and password and passes it
             // to the login page, together with "close", on a stack reset.
-            DatabaseModels.Login _login = ank.GetLogin(Acesso.Cliente.Cartao.Numero, Acesso.Cliente.Cartao.Senha);
+            DatabaseModels.Login _login = _dataAccess.GetLogin(Acesso.Cliente.Cartao.Numero, Acesso.Cliente.Cartao.Senha);
             NavigationParameters parametros = new NavigationParameters
             {
                 { "login", _login },

@@ -14,7 +14,7 @@ namespace GarroLor.ViewModels
     /// <summary>
     /// Screen listing the saved cards, with an action for adding a new card.
     /// </summary>
-    public class SavedCardsListPageViewModel : ViewModelBase, INotifyPropertyChanged
+    public class SavedCardsListPageViewModel : ViewModelBase
     {
         private ObservableCollection<Cartao> _savedCardsCollection;
         public ObservableCollection<Cartao> SavedCardsCollection { get => _savedCardsCollection; set => SetProperty(ref _savedCardsCollection, value); }
@@ -31,7 +31,7 @@ namespace GarroLor.ViewModels
 
         public override void OnNavigatedTo(INavigationParameters parameters)
         {
-            ank.SetCurrentPage("addcards");
+            _dataAccess.SetCurrentPage("addcards");
             // If the caller passes the cards, that list is used. Otherwise they are read from
             // local storage.
             if (parameters.ContainsKey("cartoes"))
@@ -64,7 +64,7 @@ namespace GarroLor.ViewModels
             try
             {
                 SavedCardsCollection = null;
-                SavedCardsCollection = new ObservableCollection<Cartao>(ank.GetSavedCardsList());
+                SavedCardsCollection = new ObservableCollection<Cartao>(_dataAccess.GetSavedCardsList());
             }
             catch (System.AggregateException aggEx)
             {

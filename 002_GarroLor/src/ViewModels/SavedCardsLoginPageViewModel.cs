@@ -6,7 +6,7 @@ using System.Windows.Input;
 using GarroLor.Classes;
 using GarroLor.Database;
 using GarroLor.Models;
-using GarroLor.Models.MensagemErro;
+using static GarroLor.Models.MensagemErro;
 using Prism.Commands;
 using Prism.Navigation;
 using Prism.Services;

@@ -1,7 +1,7 @@
 using GarroLor.Classes;
 using GarroLor.Models;
-using GarroLor.Models.Acesso;
-using GarroLor.Models.MensagemErro;
+using static GarroLor.Models.Acesso;
+using static GarroLor.Models.MensagemErro;
 using Acr.UserDialogs;
 using Prism.Commands;
 using Prism.Navigation;
@@ -26,7 +26,7 @@ namespace GarroLor.ViewModels
     /// dependent choices and reloads their lists from the web service. The search then sends the
     /// collected criteria to StoresPage.
     /// </summary>
-    public class StoresFilterPageViewModel : ViewModelBase, INotifyPropertyChanged
+    public class StoresFilterPageViewModel : ViewModelBase
     {
         #region -->> Attributes <<--
         private List<Estado> _estados;
@@ -52,7 +52,7 @@ namespace GarroLor.ViewModels
         /// The radius slider's upper bound comes from configuration once, when the view model is
         /// built. Changing the configured value later does not move an open screen's maximum.
         /// </summary>
-        private double _sliderMaximumValue = double.Parse(Configuracao.RaioMaximo);
+        private double _sliderMaximumValue = double.Parse(Acesso.Configuracao.RaioMaximo);
         #endregion
         #region -->> Properties <<--
         public ICommand SearchCommand { get; set; }
@@ -249,14 +249,15 @@ namespace GarroLor.ViewModels
         #region -->> NavigatedTo <<--
         public override void OnNavigatedTo(INavigationParameters parameters)
         {
+            Cliente = Acesso.Cliente;
             // Coming back from the store list keeps the user's current filter. Any other arrival
             // rebuilds every list and clears all selections.
-            if (PageHistory.GetCurrentPage() != "stores_list")
+            if (_dataAccess.GetCurrentPage() != "stores_list")
                 InicializarFiltro();
 
             // This is recorded after the check above, so the check compares against the previous
             // page, not this one.
-            PageHistory.SetCurrentPage("stores_filter");
+            _dataAccess.SetCurrentPage("stores_filter");
 
             ValidateUserGeoLocation();
         }
@@ -310,10 +311,10 @@ namespace GarroLor.ViewModels
                     _bairroSelectedIndex = -1;
                     _atividadeSelectedIndex = -1;
 
-                    using (UserDialogs.Instance.Loading(Carregando))
+                    using (UserDialogs.Instance.Loading(_loadingMessage))
                     { CidadesCollection = await CarregarCidades(EstadoSelected.Sigla); }
 
-                    using (UserDialogs.Instance.Loading(Carregando))
+                    using (UserDialogs.Instance.Loading(_loadingMessage))
                     { AtividadesCollection = await CarregarAtividades(0, string.Empty); }
                 }
             }
@@ -351,10 +352,10 @@ namespace GarroLor.ViewModels
                     _bairroSelectedIndex = -1;
                     _atividadeSelectedIndex = -1;
 
-                    using (UserDialogs.Instance.Loading(Carregando))
+                    using (UserDialogs.Instance.Loading(_loadingMessage))
                     { BairrosCollection = await CarregarBairros(CidadeSelected.Codigo); }
 
-                    using (UserDialogs.Instance.Loading(Carregando))
+                    using (UserDialogs.Instance.Loading(_loadingMessage))
                     { AtividadesCollection = await CarregarAtividades(CidadeSelected.Codigo, string.Empty); }
                 }
             }
@@ -390,7 +391,7 @@ namespace GarroLor.ViewModels
 
                 _atividades = new List<RamoAtividade>();
 
-                using (UserDialogs.Instance.Loading(Carregando))
+                using (UserDialogs.Instance.Loading(_loadingMessage))
                 { AtividadesCollection = await CarregarAtividades(CidadeSelected.Codigo, string.Empty); }
             }
             catch (Exception ex)
@@ -443,7 +444,7 @@ namespace GarroLor.ViewModels
                 if (Commom.DoIHaveConnection())
                 {
                     EstadosCollection = null;
-                    using (UserDialogs.Instance.Loading(Carregando))
+                    using (UserDialogs.Instance.Loading(_loadingMessage))
                     {
                         try
                         {
@@ -503,7 +504,7 @@ namespace GarroLor.ViewModels
                 if (Commom.DoIHaveConnection())
                 {
                     CidadesCollection = null;
-                    using (UserDialogs.Instance.Loading(Carregando))
+                    using (UserDialogs.Instance.Loading(_loadingMessage))
                     {
                         try
                         {

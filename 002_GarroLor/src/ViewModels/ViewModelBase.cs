@@ -1,9 +1,9 @@
 using GarroLor.Classes;
-using GarroLor.Custom.Util;
+using static GarroLor.Custom.Util;
 using GarroLor.Database;
 using GarroLor.Interfaces;
 using GarroLor.Models;
-using GarroLor.Resources.Resources;
+using static GarroLor.Resources.Resources;
 using GarroLor.Services;
 using Plugin.Geolocator.Abstractions;
 using Prism.Mvvm;

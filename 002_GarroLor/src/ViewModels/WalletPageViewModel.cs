@@ -1,8 +1,8 @@
 using Acr.UserDialogs;
 using GarroLor.Classes;
 using GarroLor.Models;
-using GarroLor.Models.Acesso;
-using GarroLor.Models.MensagemErro;
+using static GarroLor.Models.Acesso;
+using static GarroLor.Models.MensagemErro;
 using Prism.Commands;
 using Prism.Navigation;
 using Prism.Services;
@@ -152,8 +152,8 @@ namespace GarroLor.ViewModels
         /// </summary>
         public override async void OnNavigatedTo(INavigationParameters parameters)
         {            
-            FireBaseAnalyticsHelper.SetCurrentPage("walletPage");
-            using (UserDialogs.Instance.Loading(Constants.Carregando))
+            _dataAccess.SetCurrentPage("walletPage");
+            using (UserDialogs.Instance.Loading(_loadingMessage))
             {
                 await Task.Delay(500);
                 await AtualizarSaldos();
@@ -247,7 +247,7 @@ namespace GarroLor.ViewModels
 
                     if (setAuthorization)
                     {
-                        using (UserDialogs.Instance.Loading(Constants.Carregando))
+                        using (UserDialogs.Instance.Loading(_loadingMessage))
                         {
                             try
                             {
@@ -282,7 +282,7 @@ namespace GarroLor.ViewModels
                         else
                         {
                             Commom.GreenToast("Transferência realizada com sucesso!");
-                            using (UserDialogs.Instance.Loading(Constants.Carregando))
+                            using (UserDialogs.Instance.Loading(_loadingMessage))
                             {
                                 await Task.Delay(100);
                                 await AtualizarSaldos();

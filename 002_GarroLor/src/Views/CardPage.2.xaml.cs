@@ -1,10 +1,9 @@
 using System;
-using GarroLor.Services.Library;
+using GarroLor.Interfaces;
 using GarroLor.Resources;
 using PanCardView;
 using Prism.Mvvm;
 using Prism.Navigation;
-using Xam.Forms;
 using Xam.Forms.QRCodeGeneration;
 using Xamarin.Essentials;
 using Xamarin.Forms;
@@ -16,13 +15,10 @@ namespace GarroLor.Views
     /// <summary>  
     /// Page to show the Card.  
     /// </summary>  
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class CardPage : ContentPage, INavigationAware
     {
-        public CardPage()
-        {
-            this.InitializeComponent();
-        }
+        private Entry SenhaCartao;
+        private Image Eye;
 
         private void InitializeComponent()
         {
@@ -479,7 +475,7 @@ namespace GarroLor.Views
             //Android  
             if (DeviceInfo.Platform == DevicePlatform.Android && Device.Idiom == TargetIdiom.Phone)
             {
-                var platformSpecific = MainActivity.Instance;
+                var platformSpecific = DependencyService.Get<ISecureScreen>();
                 platformSpecific.ClearSecure();
             }
             base.OnAppearing();
@@ -494,44 +490,11 @@ namespace GarroLor.Views
             //Set the Secure flag on Android to avoid screenshot of the Card  
             if (DeviceInfo.Platform == DevicePlatform.Android && Device.Idiom == TargetIdiom.Phone)
             {
-                var platformSpecific = MainActivity.Instance;
+                var platformSpecific = DependencyService.Get<ISecureScreen>();
                 platformSpecific.SetSecure();
             }
             base.OnDisappearing();
             SenhaCartao.IsVisible = false;
         }
-
-        /// <summary>  
-        /// To show or hide the Password, depedning the actual status.   
-        /// </summary>  
-        /// <param name="sender">Related object</param>  
-        /// <param name="e">Custom event handler</param>  
-        public void ShowPass(object sender, EventArgs e)
-        {
-            SenhaCartao.IsEnabled = !SenhaCartao.IsEnabled;
-            SenhaCartao.IsVisible = !SenhaCartao.IsVisible;
-            if (SenhaCartao.IsEnabled)
-            {
-                SenhaCartao.Text = "";
-                Eye.Source = ImageSource.FromResource("GarroLor.Resources.eye.png");
-            }
-            else
-            {
-                SenhaCartao.Text = Parametros.SenhaCartao;
-                Eye.Source = ImageSource.FromResource("GarroLor.Resources.eye_slash.png");
-            }
-        }
-
-        public void OnNavigatedTo(INavigationParameters parameters)
-        {
-            return;
-        }
-      
-
-        public void OnNavigatedFrom(INavigationParameters parameters)
-        {
-            return;
-        }
-
     }
 }

@@ -5,18 +5,8 @@ using Xamarin.Forms.Xaml;
 
 namespace GarroLor.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class CardPage : ContentPage, INavigationAware, INavigatedAware
     {
-        public CardPage()
-        {
-            InitializeComponent();
-
-            // The XAML content set by InitializeComponent is replaced here, so anything declared
-            // in the XAML page body is never shown.
-            this.Content = (View)LoadDataTemplate();
-        }
-
         /// <summary>
         /// Grid rows are Auto, Star, Auto: the star row takes whatever height the two auto rows
         /// leave inside the fixed frame.
@@ -170,16 +160,6 @@ namespace GarroLor.Views
             cardViewbody.SetBinding(VisualElement.BackgroundColorProperty, new Binding("ButtonBackgroundColor", source: GarroLor.Resources.Resources.Parametros));
 
             return cardViewbody;
-        }
-
-        public virtual void OnNavigatedFrom(INavigationParameters parameters)
-        {
-
-        }
-
-        public virtual void OnNavigatedTo(INavigationParameters parameters)
-        {
-
         }
     }
 }

@@ -28,7 +28,7 @@ namespace GarroLor.Views
             {
                 FontFamily = "FAS",
                 Glyph = "\uf06e",
-                Color = Color.FromHex(Resources.Resources.Parametros.IconColor)
+                Color = Color.FromHex(GarroLor.Resources.Resources.Parametros.IconColor)
             };
         }
 
@@ -64,7 +64,7 @@ namespace GarroLor.Views
                 {
                     FontFamily = "FAS",
                     Glyph = "\uf06e",
-                    Color = Color.FromHex(Resources.Resources.Parametros.IconColor)
+                    Color = Color.FromHex(GarroLor.Resources.Resources.Parametros.IconColor)
                 };
             }
             else
@@ -73,7 +73,7 @@ namespace GarroLor.Views
                 {
                     FontFamily = "FAS",
                     Glyph = "\uf070",
-                    Color = Color.FromHex(Resources.Resources.Parametros.IconColor)
+                    Color = Color.FromHex(GarroLor.Resources.Resources.Parametros.IconColor)
                 };
             }
         }

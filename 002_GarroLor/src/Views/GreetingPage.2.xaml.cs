@@ -9,6 +9,8 @@ namespace GarroLor.Views
 {
     public partial class GreetingPage : ContentPage
     {
+        private Button btnDetalhes;
+
         /// <summary>
         /// Builds the page in code; named button is registered so lookups by name work.
         /// </summary>
@@ -269,14 +271,7 @@ namespace GarroLor.Views
             cardsView.SetBinding(CardsView.ItemsSourceProperty, new Binding("CartaoVirtual"));
             cardsView.SetValue(CoverFlowView.PositionShiftValueProperty, 65d);
 
-            var cardTemplate = new DataTemplate();
-            var cardTemplateLoader = new ad
-            {
-                parentValues = new object[] { cardTemplate, cardsView, contentGrid, pancakeView, scrollView, rootGrid, this },
-                root = this
-            };
-            ((IDataTemplate)cardTemplate).LoadTemplate = cardTemplateLoader.LoadDataTemplate;
-            cardsView.SetValue(CardsView.ItemTemplateProperty, cardTemplate);
+            cardsView.SetValue(CardsView.ItemTemplateProperty, new DataTemplate(CreateCardTemplate));
             contentGrid.Children.Add(cardsView);
 
             // Balance

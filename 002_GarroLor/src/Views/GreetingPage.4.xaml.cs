@@ -4,7 +4,6 @@ using Xamarin.Forms.Xaml;
 
 namespace GarroLor.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class GreetingPage : ContentPage
     {
         /// <summary>

@@ -24,7 +24,7 @@ namespace GarroLor.Views
         /// </summary>
         void OnButtonReleased(object sender, EventArgs e)
         {
-            ((Button)sender).TextColor = Color.FromHex(Resources.Resources.Parametros.GreetingLimiteTotalColor);
+            ((Button)sender).TextColor = Color.FromHex(GarroLor.Resources.Resources.Parametros.GreetingLimiteTotalColor);
         }
     }
 }

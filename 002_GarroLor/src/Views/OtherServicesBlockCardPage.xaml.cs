@@ -4,7 +4,7 @@ using System;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using GarroLor.Models.Acesso;
+using static GarroLor.Models.Acesso;
 
 namespace GarroLor.Views
 {

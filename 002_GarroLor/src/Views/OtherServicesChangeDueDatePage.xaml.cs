@@ -1,4 +1,3 @@
-using GarroLor.Controller;
 using Prism.Navigation;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -2,7 +2,6 @@ using System;
 using GarroLor.Database;
 using GarroLor.Models;
 using GarroLor.Resources;
-using GarroLor.UserControls;
 using Prism.Navigation;
 using Prism.Services;
 using Syncfusion.ListView.XForms;

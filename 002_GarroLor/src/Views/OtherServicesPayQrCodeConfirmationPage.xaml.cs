@@ -1,7 +1,7 @@
 using GarroLor.Classes;
 using GarroLor.DatabaseModels;
 using GarroLor.Helper;
-using GarroLor.Models.Acesso;
+using static GarroLor.Models.Acesso;
 using GarroLor.ViewModels;
 using Syncfusion.SfPdfViewer.XForms;
 using Xamarin.Forms;

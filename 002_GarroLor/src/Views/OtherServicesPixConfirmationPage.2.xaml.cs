@@ -10,6 +10,8 @@ namespace GarroLor.Views
 {
     public partial class OtherServicesPixConfirmationPage : ContentPage
     {
+        private void GravarPng() => DownloadComprovante(this, EventArgs.Empty);
+
         /// <summary>
         /// Handler for the download action: captures the receipt panel, saves it under _filename,
         /// then flags the receipt as created on both the page and the view model.

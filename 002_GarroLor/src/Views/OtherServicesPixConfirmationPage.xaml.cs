@@ -4,7 +4,7 @@ using System.Threading.Tasks;
 using GarroLor.Classes;
 using GarroLor.Database;
 using GarroLor.DatabaseModels;
-using GarroLor.Models.Acesso;
+using static GarroLor.Models.Acesso;
 using Acr.UserDialogs;
 using Xamarin.Essentials;
 using Plugin.NetStandardStorage;

@@ -7,6 +7,9 @@ namespace GarroLor.Views
 {
     public partial class OtherServicesPixEffectPaymentPage : ContentPage
     {
+        private CustomPasswordEntry Senha;
+        private Image Eye;
+
         /// <summary>
         /// Builds the page in code. Bindings without a source resolve against the view model that
         /// Prism autowires. Bindings built with ParamBinding read theme colors from Parametros

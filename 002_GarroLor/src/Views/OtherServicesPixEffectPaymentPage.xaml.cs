@@ -4,7 +4,6 @@ using Xamarin.Forms.Xaml;
 
 namespace GarroLor.Views
 {
-    [XamlFilePath("Views\\OtherServicesPixEffectPaymentPage.xaml")]
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class OtherServicesPixEffectPaymentPage : ContentPage
     {

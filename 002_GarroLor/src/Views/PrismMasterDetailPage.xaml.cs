@@ -6,13 +6,13 @@ using Xamarin.Forms.Xaml;
 namespace GarroLor.Views
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    [XamlFilePath("Views\\PrismMasterDetailPage.xaml")]
     public partial class PrismMasterDetailPage : MasterDetailPage
     {
         public PrismMasterDetailPage()
         {
             // Must run before any named XAML element is used.
             InitializeComponent();
+            ((ContentPage)Master).ControlTemplate = CreateGradientTemplate();
         }
 
         /// <summary>

@@ -25,8 +25,8 @@ namespace GarroLor.Views
             // their default look.
             if (Device.RuntimePlatform == "Android")
             {
-                Tabs.BarBackgroundColor = Color.FromHex(Resources.Resources.Parametros.TabbedPageBackgroundColor);
-                Tabs.BarTextColor = Color.FromHex(Resources.Resources.Parametros.TabbedPageTextColor);
+                Tabs.BarBackgroundColor = Color.FromHex(GarroLor.Resources.Resources.Parametros.TabbedPageBackgroundColor);
+                Tabs.BarTextColor = Color.FromHex(GarroLor.Resources.Resources.Parametros.TabbedPageTextColor);
             }
         }
         protected override void OnChildAdded(Element child)

@@ -1,0 +1,17 @@
+using GarroLor.Droid;
+using GarroLor.Interfaces;
+using Xamarin.Forms;
+
+[assembly: Dependency(typeof(AppVersion))]
+namespace GarroLor.Droid
+{
+    /// <summary>
+    /// Versão do app (a do Resources.xml) e build (versão do assembly do app Android).
+    /// </summary>
+    public class AppVersion : IAppVersion
+    {
+        public string GetVersion() => GarroLor.Resources.Resources.Parametros?.Versao ?? string.Empty;
+
+        public string GetBuild() => typeof(AppVersion).Assembly.GetName().Version.ToString();
+    }
+}

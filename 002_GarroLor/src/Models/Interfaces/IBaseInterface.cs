@@ -1,0 +1,7 @@
+namespace GarroLor.Models.Interfaces
+{
+    /// <summary>
+    /// Common base of the model interfaces.
+    /// </summary>
+    public interface IBaseInterface { }
+}

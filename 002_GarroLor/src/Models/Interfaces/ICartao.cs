@@ -1,0 +1,7 @@
+namespace GarroLor.Models.Interfaces
+{
+    /// <summary>
+    /// Card.
+    /// </summary>
+    public interface ICartao : IBaseInterface { }
+}

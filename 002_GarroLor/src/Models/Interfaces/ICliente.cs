@@ -1,0 +1,7 @@
+namespace GarroLor.Models.Interfaces
+{
+    /// <summary>
+    /// Card holder.
+    /// </summary>
+    public interface ICliente : IBaseInterface { }
+}

@@ -1,0 +1,7 @@
+namespace GarroLor.Models.Interfaces
+{
+    /// <summary>
+    /// Invoice entry.
+    /// </summary>
+    public interface ILancamento : IBaseInterface { }
+}

@@ -1,0 +1,7 @@
+namespace GarroLor.Models.Interfaces
+{
+    /// <summary>
+    /// Pix transfer.
+    /// </summary>
+    public interface IPix : IBaseInterface { }
+}

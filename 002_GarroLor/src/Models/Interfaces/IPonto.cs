@@ -1,0 +1,7 @@
+namespace GarroLor.Models.Interfaces
+{
+    /// <summary>
+    /// Points entry.
+    /// </summary>
+    public interface IPonto : IBaseInterface { }
+}

@@ -1,0 +1,7 @@
+namespace GarroLor.Models.Interfaces
+{
+    /// <summary>
+    /// Store line of business.
+    /// </summary>
+    public interface IRamoAtividade : IBaseInterface { }
+}

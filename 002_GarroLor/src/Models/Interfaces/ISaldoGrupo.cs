@@ -1,0 +1,7 @@
+namespace GarroLor.Models.Interfaces
+{
+    /// <summary>
+    /// Balance of a group (wallet).
+    /// </summary>
+    public interface ISaldoGrupo : IBaseInterface { }
+}

@@ -1,0 +1,7 @@
+namespace GarroLor.Models.Interfaces
+{
+    /// <summary>
+    /// Phone number.
+    /// </summary>
+    public interface ITelefone : IBaseInterface { }
+}

@@ -1,0 +1,7 @@
+namespace GarroLor.Models.Interfaces
+{
+    /// <summary>
+    /// Recent card entry.
+    /// </summary>
+    public interface IUltimoLancamento : IBaseInterface { }
+}

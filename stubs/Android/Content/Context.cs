@@ -1,0 +1,7 @@
+// Stand-in of Android.Content.Context: base of Activity, what Forms.Init takes.
+namespace Android.Content
+{
+    public abstract class Context
+    {
+    }
+}
