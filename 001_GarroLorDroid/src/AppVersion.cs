@@ -6,12 +6,12 @@ using Xamarin.Forms;
 namespace GarroLor.Droid
 {
     /// <summary>
-    /// Versão do app (a do Resources.xml) e build (versão do assembly do app Android).
+    /// Versão do app (a do Resources.xml) e build (número principal da versão do assembly do app Android, como o versionCode).
     /// </summary>
     public class AppVersion : IAppVersion
     {
         public string GetVersion() => GarroLor.Resources.Resources.Parametros?.Versao ?? string.Empty;
 
-        public string GetBuild() => typeof(AppVersion).Assembly.GetName().Version.ToString();
+        public string GetBuild() => typeof(AppVersion).Assembly.GetName().Version.Major.ToString();
     }
 }

@@ -3,7 +3,6 @@ namespace GarroLor.Droid
 	/// <summary>
 	/// AUTO-GENERATED Resource class. DO NOT EDIT!
 	/// </summary>
-	[global::System.CodeDom.Compiler.GeneratedCodeAttribute ("Xamarin.Android.Build.Tasks", "13.2.2.120")]
 	public partial class Resource
 	{
 		static Resource ()

@@ -2,6 +2,7 @@
 // the stand-in keeps each alert, confirm, toast and loading text it was shown (and prints it); a confirm takes its
 // answer from ConfirmAnswers, and an empty queue answers the cancel button (false).
 using System;
+using System.Collections.Generic;
 using System.Collections.Concurrent;
 using System.Threading;
 using System.Threading.Tasks;
@@ -34,14 +35,16 @@ namespace Acr.UserDialogs
         public ConcurrentQueue<ToastConfig> Toasts { get; } = new ConcurrentQueue<ToastConfig>();
         public ConcurrentQueue<string> Loadings { get; } = new ConcurrentQueue<string>();
         public ConcurrentQueue<bool> ConfirmAnswers { get; } = new ConcurrentQueue<bool>();
-        /// <summary>Text of the loading dialog now shown (null when none); a nested one gives way to the outer on dispose.</summary>
-        public string LoadingText { get; private set; }
+        readonly List<ProgressDialog> abertos = new List<ProgressDialog>();
+
+        /// <summary>Text of the newest loading dialog still open (null when none is open).</summary>
+        public string LoadingText { get { lock (abertos) return abertos.Count == 0 ? null : abertos[abertos.Count - 1].Title; } }
 
         public IProgressDialog Loading(string title = null, Action onCancel = null, string cancelText = null, bool show = true, MaskType? maskType = null)
         {
-            var dialog = new ProgressDialog(this, LoadingText);
+            var dialog = new ProgressDialog(this, title);
             Loadings.Enqueue(title);
-            LoadingText = title;
+            lock (abertos) abertos.Add(dialog);
             Console.WriteLine($"[Loading] {title}");
             return dialog;
         }
@@ -71,9 +74,9 @@ namespace Acr.UserDialogs
         class ProgressDialog : IProgressDialog
         {
             readonly UserDialogsStandIn owner;
-            readonly string previous;
-            public ProgressDialog(UserDialogsStandIn owner, string previous) { this.owner = owner; this.previous = previous; }
-            public void Dispose() => owner.LoadingText = previous;
+            public readonly string Title;
+            public ProgressDialog(UserDialogsStandIn owner, string title) { this.owner = owner; Title = title; }
+            public void Dispose() { lock (owner.abertos) owner.abertos.Remove(this); }
         }
     }
 

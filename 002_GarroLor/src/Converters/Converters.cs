@@ -62,7 +62,7 @@ namespace GarroLor.Converters
             return numero == null || numero.Length < 10 ? numero : Commom.CardMask(numero);
         }
 
-        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture) => throw new NotImplementedException();
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture) => value;
     }
 
     /// <summary>

@@ -52,6 +52,7 @@ namespace Xamarin.Forms
 
             Device.PlatformServices = new AndroidPlatformServices();
             Device.Info = new AndroidDeviceInfo();
+            Ticker.SetDefault(null); // the animation ticker of this main thread is made on first use
             Device.SetIdiom(TargetIdiom.Phone);
             DependencyService.Register<ISystemResourcesProvider, AndroidSystemResourcesProvider>();
             Registrar.RegisterAll(new[] { typeof(HandlerAttribute) });

@@ -102,6 +102,8 @@ namespace Xamarin.Forms.Platform.Android
 
         void OnPageAppearing(object sender, Page page)
         {
+            // A page on screen has its (here absent) renderer: Forms then sends its alerts and action sheets
+            page.IsPlatformEnabled = true;
             switch (page)
             {
                 case NavigationPage navigationPage:
