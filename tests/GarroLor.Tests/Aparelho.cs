@@ -31,13 +31,15 @@ namespace GarroLor.Tests
         public static UserDialogsStandIn Dialogos => (UserDialogsStandIn)UserDialogs.Instance;
 
         /// <summary>Starts the app through MainActivity on a fresh data folder, after the back end is reset.
-        /// <paramref name="preparar"/> runs before the start, on the new data folder (saved preferences...).</summary>
-        public static void Iniciar(Action preparar = null)
+        /// <paramref name="preparar"/> runs before the start, on the new data folder (saved preferences...).
+        /// <paramref name="mesmosDados"/> restarts on the data folder of the last run (saved logins kept).</summary>
+        public static void Iniciar(Action preparar = null, bool mesmosDados = false)
         {
             Parar();
             Servidor.Start();
             Servidor.Reset();
-            Environment.SetEnvironmentVariable("GARROLOR_DATA", Path.Combine(Path.GetTempPath(), "garrolor-testes", Guid.NewGuid().ToString("N")));
+            if (!mesmosDados)
+                LimparDados();
             UserDialogs.Instance = new UserDialogsStandIn();
             Forms.AlertAnswers.Clear();
             Forms.Alerts.Clear();
@@ -71,6 +73,23 @@ namespace GarroLor.Tests
             }
             if (erro != null)
                 throw new InvalidOperationException("O app não iniciou.", erro);
+        }
+
+        static readonly string _pastaDados = Path.Combine(Path.GetTempPath(), "garrolor-testes", Guid.NewGuid().ToString("N"));
+
+        /// <summary>A fresh install: one data folder for the whole run, emptied (files and SQLite tables), since the app's
+        /// static parts (Commom) keep the connection they opened first, as in one process on a phone.</summary>
+        static void LimparDados()
+        {
+            Environment.SetEnvironmentVariable("GARROLOR_DATA", _pastaDados);
+            Directory.CreateDirectory(_pastaDados);
+            var conexao = new SQLiteConnectionDroid().GetConnection();
+            foreach (var tabela in conexao.QueryScalars<string>("select name from sqlite_master where type = 'table' and name not like 'sqlite_%'").ToList())
+                conexao.Execute($"drop table \"{tabela}\"");
+            foreach (var arquivo in Directory.GetFiles(_pastaDados).Where(a => !Path.GetFileName(a).StartsWith("garrolor.db3")))
+                File.Delete(arquivo);
+            foreach (var pasta in Directory.GetDirectories(_pastaDados))
+                Directory.Delete(pasta, true);
         }
 
         /// <summary>Ends the running app (its main loop), as the system does when the app is closed.</summary>

@@ -62,7 +62,9 @@ namespace GarroLor.Converters
             return numero == null || numero.Length < 10 ? numero : Commom.CardMask(numero);
         }
 
-        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture) => value;
+        // The masked text shown for a saved card leaves the card's number as it is.
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture) =>
+            value is string texto && texto.Contains("*") ? Binding.DoNothing : value;
     }
 
     /// <summary>

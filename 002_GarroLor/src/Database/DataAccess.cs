@@ -22,7 +22,7 @@ namespace GarroLor.Database
         private readonly SQLite.SQLiteConnection _database;
         private bool _disposed;
         private AppServices _services;
-        private SafeHandle _handle = new SafeFileHandle(IntPtr.Zero, true);
+        private SafeHandle _handle = new SafeFileHandle(IntPtr.Zero, false);
         private string _currentPlatform = string.Empty;
 
         public DataAccess()

@@ -15,8 +15,8 @@ namespace GarroLor.Models
         #region Construtor
 
         /// <summary>
-        /// Copies the recipient and amount from an earlier Pix but swaps in a new key type. PixId,
-        /// StatusPix and ChavePix are not copied, and Status stays null.
+        /// Copies the recipient, amount and key from an earlier Pix but swaps in a new key type.
+        /// PixId and StatusPix are not copied, and Status stays null.
         /// </summary>
         public Pix(Pix pix, TipoChavePix tipoChavePix)
         {
@@ -24,6 +24,7 @@ namespace GarroLor.Models
             this.CpfCnpjBeneficiario = pix.CpfCnpjBeneficiario;
             this.InstituicaoPagamento = pix.InstituicaoPagamento;
             this.ValorPix = pix.ValorPix;
+            this.ChavePix = pix.ChavePix;
             this.TipoChave = pix.TipoChave;
             this.TipoChavePix = tipoChavePix;
         }

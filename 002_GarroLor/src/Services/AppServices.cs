@@ -951,10 +951,10 @@ namespace GarroLor.Services
         }
 
         /// <summary>
-        /// The handle is created over IntPtr.Zero with ownsHandle set to true. Disposing it is the
-        /// only cleanup this class does.
+        /// The handle is created over IntPtr.Zero and owns nothing (on Linux, 0 is the descriptor
+        /// of stdin, which an owning handle would close). Disposing it is the only cleanup this class does.
         /// </summary>
-        SafeHandle _handle = new Microsoft.Win32.SafeHandles.SafeFileHandle(IntPtr.Zero, true);
+        SafeHandle _handle = new Microsoft.Win32.SafeHandles.SafeFileHandle(IntPtr.Zero, false);
 
         private void Dispose(bool disposing)
         {

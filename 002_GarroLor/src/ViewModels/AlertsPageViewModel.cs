@@ -62,6 +62,7 @@ namespace GarroLor.ViewModels
         public AlertsPageViewModel(INavigationService navigationService, IPageDialogService dialogService) : base(navigationService, dialogService)
         {
             _totalAlertas = string.Empty;
+            Configuracao = Acesso.Configuracao;
 
             DateTime dtInicial = DateTime.Today;
             // The start date is today minus the configured number of days; for example, with a

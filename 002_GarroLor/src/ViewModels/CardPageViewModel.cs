@@ -140,6 +140,7 @@ namespace GarroLor.ViewModels
         public CardPageViewModel(INavigationService navigationService, IPageDialogService dialogService) : base(navigationService, dialogService)
         {
             Titulo = "Cartão Virtual/QRCode";
+            Cliente = Acesso.Cliente;
 
             ShowCardCommand = new Command(OnShowCard);
             ShowQRCodeCommand = new Command(OnShowQRCode);

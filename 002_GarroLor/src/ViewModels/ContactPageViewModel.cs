@@ -72,6 +72,8 @@ namespace GarroLor.ViewModels
         {
             Titulo = "Fale Conosco";
 
+            Cliente = Acesso.Cliente;
+            Configuracao = Acesso.Configuracao;
             Email = Cliente.Email;
             Mensagem = string.Empty;
 

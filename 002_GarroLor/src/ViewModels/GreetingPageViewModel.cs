@@ -676,6 +676,14 @@ namespace GarroLor.ViewModels
                     Cartao = Acesso.Cliente.Cartao
                 };
 
+                // Any status code other than "0" is a failed session. The appended sentence is the
+                // marker OnNavigatedTo's catch looks for to tell this case apart from other
+                // failures.
+                if (Cliente.Status.Codigo != "0")
+                {
+                    throw new Exception(Cliente.Status.Mensagem + ".\n\nÉ necessário refazer o seu acesso ao aplicativo.");
+                }
+
                 // Acesso.Cliente is replaced wholesale, so every later read of Acesso.Cliente in
                 // OnNavigatedTo sees the reloaded data once this has run.
                 Acesso.Cliente = Cliente;
@@ -691,14 +699,6 @@ namespace GarroLor.ViewModels
                 if (Acesso.Cliente.RefreshToken.Equals("S"))
                 {
                     Acesso.TokenNotification = string.Empty;
-                }
-
-                // Any status code other than "0" is a failed session. The appended sentence is the
-                // marker OnNavigatedTo's catch looks for to tell this case apart from other
-                // failures.
-                if (Cliente.Status.Codigo != "0")
-                {
-                    throw new Exception(Cliente.Status.Mensagem + ".\n\nÉ necessário refazer o seu acesso ao aplicativo.");
                 }
             }
             catch (Exception ex)

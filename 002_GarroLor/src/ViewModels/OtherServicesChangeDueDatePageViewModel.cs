@@ -59,6 +59,7 @@ namespace GarroLor.ViewModels
         public override void OnNavigatedTo(INavigationParameters parameters)
         {
             _dataAccess.SetCurrentPage("otherservicesAVenc");
+            Cliente = Acesso.Cliente;
             ObterVencimentos();
         }
 

@@ -183,6 +183,7 @@ namespace GarroLor.ViewModels
         {
             _dataAccess.SetCurrentPage("otherservicesAComp");
             _dataAccess.GetCurrentPage();
+            InicializarFormulario();
         }
 
         /// <summary>
@@ -227,7 +228,7 @@ namespace GarroLor.ViewModels
                 if (index != -1)
                 {
                     LojaSelectedIndex = index;
-                    LojaSelected = LojasCollection[LojaSelectedIndex];
+                    LojaSelected = FilteredLojasCollection[LojaSelectedIndex];
 
                     ParcelamentoSelected = null;
                     ParcelamentosCollection = null;
@@ -502,7 +503,7 @@ namespace GarroLor.ViewModels
                             { "data", this.autorizacao.AutorizacaoStatus.DataAutorizacao},
                             { "valor", this.Valor},
                             { "parcelas", this.ParcelamentoSelected.NumeroParcelas},
-                            { "cartao", Cliente.Cartao.Numero }
+                            { "cartao", Acesso.Cliente.Cartao.Numero }
                         };
 
                             await _navigationService.NavigateAsync("app:///PrismMasterDetailPage/NavigationMenuPage/GreetingPage/OtherServicesPayQrCodeConfirmationPage", parameters);
@@ -537,7 +538,7 @@ namespace GarroLor.ViewModels
                 // Dots and commas are removed so the amount goes as a plain digit string, for
                 // example "1.234,56" becomes "123456".
                 autorizacao = new Autorizacao(_services.SendPurchaseAuthorization(LojaSelected.Codigo,
-                                                                                  Cliente.Cartao.Numero,
+                                                                                  Acesso.Cliente.Cartao.Numero,
                                                                                   ParcelamentoSelected.NumeroParcelas,
                                                                                   Valor.Replace(".", "").Replace(",", ""),
                                                                                   Senha,

@@ -84,6 +84,7 @@ namespace GarroLor.ViewModels
         public override void OnNavigatedTo(INavigationParameters parameters)
         {
             _dataAccess.SetCurrentPage("otherservicesSMS");
+            Cliente = Acesso.Cliente;
 
             // An unknown or missing value shows "receive" (index 0).
             switch (Cliente.TipoEnvioSMS)

@@ -30,7 +30,8 @@ namespace Android.OS
             {
                 if (_quitting)
                     return false;
-                var item = (Now + Math.Max(0, delayMillis), _seq++, action);
+                // A delayed message counts from the current (partial) millisecond on, so it never runs before its delay.
+                var item = ((delayMillis > 0 ? (long)Math.Ceiling(_clock.Elapsed.TotalMilliseconds) : Now) + Math.Max(0, delayMillis), _seq++, action);
                 int i = _items.FindIndex(o => o.Due > item.Item1);
                 _items.Insert(i < 0 ? _items.Count : i, item);
                 Monitor.PulseAll(_lock);
