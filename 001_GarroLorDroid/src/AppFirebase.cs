@@ -1,3 +1,4 @@
+// Stand-in of the Firebase push-token service (not available here): each handshake makes a new token.
 using System;
 using GarroLor.Droid;
 using GarroLor.Interfaces;

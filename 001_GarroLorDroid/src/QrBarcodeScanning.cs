@@ -1,3 +1,4 @@
+// Stand-in of the phone camera's code scanner (no camera here): a scan returns what a test put in front of it.
 using System.Threading.Tasks;
 using GarroLor.Droid;
 using GarroLor.Interfaces;
