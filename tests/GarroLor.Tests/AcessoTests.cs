@@ -22,16 +22,8 @@ namespace GarroLor.Tests
 
         #region Ajudantes
 
-        static PrismMasterDetailPageViewModel Menu() => (PrismMasterDetailPageViewModel)Application.Current.MainPage.BindingContext;
-
         /// <summary>Restarts the app on the data folder of the last run, as the user opening it again.</summary>
         static void Reabrir(System.Action preparar = null) => Iniciar(preparar, mesmosDados: true);
-
-        static IEnumerable<Element> Descendentes(Element e) =>
-            ((IElementController)e).LogicalChildren.SelectMany(f => new[] { f }.Concat(Descendentes(f)));
-
-        static Task TocarTexto(Page pagina, string texto) => NoPrincipal(() =>
-            ((IButtonController)Descendentes(pagina).OfType<Button>().First(b => b.Text == texto)).SendClicked());
 
         static Task EscolherCartao(Page pagina, string final) => NoPrincipal(() =>
         {

@@ -172,10 +172,47 @@ namespace GarroLor.Tests
         public static Task Executar(System.Windows.Input.ICommand comando, object parametro = null) =>
             NoPrincipal(() => comando.Execute(parametro));
 
-        /// <summary>Starts the app and logs in on LoginPage with the card and password; returns the home page.</summary>
-        public static async Task<GreetingPage> Entrar(string numero, string senha, bool manterConectado = true)
+        /// <summary>Types <paramref name="texto"/> one key at a time, as the keyboard does (the masks react to each).</summary>
+        public static async Task Teclar(InputView entrada, string texto)
         {
-            Iniciar();
+            foreach (char c in texto)
+                await NoPrincipal(() => entrada.Text = (entrada.Text ?? "") + c);
+        }
+
+        public static async Task Teclar(Page pagina, string nome, string texto) =>
+            await Teclar(await NoPrincipal(() => pagina.FindByName<InputView>(nome)), texto);
+
+        /// <summary>Every element below <paramref name="elemento"/>, parents before their children.</summary>
+        public static IEnumerable<Element> Descendentes(Element elemento) =>
+            ((IElementController)elemento).LogicalChildren.SelectMany(f => new[] { f }.Concat(Descendentes(f)));
+
+        /// <summary>Clicks the button of the page that shows <paramref name="texto"/>.</summary>
+        public static Task TocarTexto(Page pagina, string texto) =>
+            NoPrincipal(() => ((IButtonController)Descendentes(pagina).OfType<Button>().First(b => b.Text == texto)).SendClicked());
+
+        /// <summary>The view model of the master menu (the flyout at the root once logged in).</summary>
+        public static ViewModels.PrismMasterDetailPageViewModel Menu() =>
+            (ViewModels.PrismMasterDetailPageViewModel)Application.Current.MainPage.BindingContext;
+
+        /// <summary>Opens OtherServicesPage through the master menu's command, as the user does.</summary>
+        public static async Task<OtherServicesPage> AbrirOutrosServicos()
+        {
+            await Executar(Menu().OtherServicesCommand);
+            return await Esperar<OtherServicesPage>();
+        }
+
+        /// <summary>Opens OtherServicesPage (unless given) and taps the tile with <paramref name="titulo"/>.</summary>
+        public static async Task<T> AbrirServico<T>(string titulo, OtherServicesPage servicos = null) where T : Page
+        {
+            await TocarTexto(servicos ?? await AbrirOutrosServicos(), titulo);
+            return await Esperar<T>();
+        }
+
+        /// <summary>Starts the app and logs in on LoginPage with the card and password; returns the home page.
+        /// <paramref name="preparar"/> runs before the start, as in Iniciar.</summary>
+        public static async Task<GreetingPage> Entrar(string numero, string senha, bool manterConectado = true, Action preparar = null)
+        {
+            Iniciar(preparar);
             var login = await Esperar<LoginPage>();
             await Digitar(login, "Numero", numero);
             await Digitar(login, "Senha", senha);

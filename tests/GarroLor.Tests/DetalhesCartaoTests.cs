@@ -21,7 +21,7 @@ namespace GarroLor.Tests
         static async Task<InvoicesPage> AbrirDetalhes(Action<ClienteServidor> preparar = null)
         {
             var inicio = await Tela.EntrarCom(Maria, SenhaMaria, preparar);
-            await Tela.Botao(inicio, "Ver Detalhes do Cartão");
+            await TocarTexto(inicio, "Ver Detalhes do Cartão");
             var faturas = await Esperar<InvoicesPage>();
             await Esperar(() => VM<InvoicesPageViewModel>(faturas).FaturasCollection != null, "as faturas");
             return faturas;

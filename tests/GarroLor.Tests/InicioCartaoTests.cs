@@ -94,7 +94,7 @@ namespace GarroLor.Tests
         {
             var inicio = await Tela.EntrarCom("6062820000000011", "1234");
 
-            await Tela.Botao(inicio, "Ver Detalhes do Cartão");
+            await TocarTexto(inicio, "Ver Detalhes do Cartão");
 
             await Esperar<InvoicesPage>();
             var abas = await NoPrincipal(() => ((Page)PaginaAtual().Parent as TabbedDetailsPage).Children.Select(p => p.GetType()).ToList());
@@ -119,7 +119,7 @@ namespace GarroLor.Tests
         public async Task Wallet_shows_the_balances_and_transfers_between_them()
         {
             var inicio = await Entrar(Maria, SenhaMaria);
-            await Tela.Botao(inicio, "Ver Meus Saldos");
+            await TocarTexto(inicio, "Ver Meus Saldos");
             var pagina = await Esperar<WalletPage>();
             var vm = VM<WalletPageViewModel>(pagina);
             await Esperar(() => vm.SaldosCollection?.Count == 3, "os saldos");
@@ -143,7 +143,7 @@ namespace GarroLor.Tests
         public async Task Wallet_transfer_with_a_field_missing_asks_to_fill_every_field()
         {
             var inicio = await Entrar(Maria, SenhaMaria);
-            await Tela.Botao(inicio, "Ver Meus Saldos");
+            await TocarTexto(inicio, "Ver Meus Saldos");
             var vm = VM<WalletPageViewModel>(await Esperar<WalletPage>());
             await Esperar(() => vm.SaldosCollection?.Count == 3, "os saldos");
 
@@ -162,7 +162,7 @@ namespace GarroLor.Tests
             var pagina = await Esperar<CardPage>();
             var vm = VM<CardPageViewModel>(pagina);
             // The code-built page names no view: the password entry and its eye icon are found in the tree.
-            var senha = await NoPrincipal(() => Tela.Descendentes(pagina).OfType<Entry>().Single());
+            var senha = await NoPrincipal(() => Descendentes(pagina).OfType<Entry>().Single());
             var olho = await NoPrincipal(() => ((Layout<View>)senha.Parent).Children.OfType<Image>().Last());
             Assert.True(vm.isEloEnabled);
 
@@ -212,36 +212,8 @@ namespace GarroLor.Tests
     static class Tela
     {
         /// <summary>Starts the app with the back end prepared for the card's client, then logs in.</summary>
-        public static async Task<GreetingPage> EntrarCom(string numero, string senha, Action<ClienteServidor> preparar = null)
-        {
-            Iniciar(() => preparar?.Invoke(Servidor.Dados.BuscarCartao(numero).cliente));
-            return await Logar(numero, senha);
-        }
-
-        public static async Task<GreetingPage> Logar(string numero, string senha)
-        {
-            var login = await Esperar<LoginPage>();
-            await Digitar(login, "Numero", numero);
-            await Digitar(login, "Senha", senha);
-            await Executar(VM<LoginPageViewModel>(login).LoginCommand);
-            var inicio = await Esperar<GreetingPage>(30);
-            await Esperar(() => Dialogos.LoadingText == null, "o fim do carregamento");
-            return inicio;
-        }
-
-        public static IEnumerable<Element> Descendentes(Element e)
-        {
-            foreach (var f in ((IElementController)e).LogicalChildren)
-            {
-                yield return f;
-                foreach (var d in Descendentes(f))
-                    yield return d;
-            }
-        }
-
-        /// <summary>Clicks the button of the page that shows <paramref name="texto"/>.</summary>
-        public static Task Botao(Page pagina, string texto) =>
-            NoPrincipal(() => ((IButtonController)Descendentes(pagina).OfType<Button>().First(b => b.Text == texto)).SendClicked());
+        public static Task<GreetingPage> EntrarCom(string numero, string senha, Action<ClienteServidor> preparar = null) =>
+            Entrar(numero, senha, manterConectado: false, () => preparar?.Invoke(Servidor.Dados.BuscarCartao(numero).cliente));
 
         /// <summary>Taps the toolbar item of the page that shows <paramref name="texto"/>.</summary>
         public static Task Barra(Page pagina, string texto) =>

@@ -21,8 +21,6 @@ namespace GarroLor.Tests
         // About 200 m from SUPERMERCADO BOM PRECO and 900 m from MERCADO CENTRAL (Pinheiros, São Paulo).
         static readonly Plugin.Geolocator.Abstractions.Position Pinheiros = new Plugin.Geolocator.Abstractions.Position(-23.5650, -46.6900);
 
-        static PrismMasterDetailPageViewModel Menu() => (PrismMasterDetailPageViewModel)Application.Current.MainPage.BindingContext;
-
         /// <summary>Logs in as Maria with the GPS stand-in as given, opens "Onde Comprar" and waits for the filter.</summary>
         static async Task<StoresFilterPageViewModel> AbrirFiltro(Plugin.Geolocator.Abstractions.Position gps, bool gpsLigado = true)
         {

@@ -26,7 +26,7 @@ namespace GarroLor.Tests
 
             var pagina = await AbrirOutrosServicos();
 
-            var titulos = await NoPrincipal(() => Botoes(pagina).Select(b => b.Text).ToList());
+            var titulos = await NoPrincipal(() => Descendentes(pagina).OfType<Button>().Select(b => b.Text).ToList());
             Assert.Equal(new[] { "Adicionar Cartão", "Alertas/SMS", "Fatura Digital", "Parcelar Fatura", "Cancelar Cartão",
                 "Bloqueio Conta Cartão", "Alterar Senha", "Alterar Vencimento", "Pagto Sem QRCode",
                 "Pagto Com QRCode", "Pagamento de Contas", "Transferência Pix", "Cartão Virtual Elo/QRCode", "Transf.Limite",
@@ -165,7 +165,7 @@ namespace GarroLor.Tests
             await Entrar(Maria, "246810");
             var pagina = await AbrirServico<OtherServicesChangeDueDatePage>("Alterar Vencimento");
             await EsperarAviso("O vencimento atual de sua fatura é no dia 10.");
-            var dias = await NoPrincipal(() => Descendentes<RadioButton>(pagina).ToList());
+            var dias = await NoPrincipal(() => Descendentes(pagina).OfType<RadioButton>().ToList());
 
             Assert.Equal(5, dias.Count);
             Assert.Equal(new[] { false, true, false, false, false }, await NoPrincipal(() => dias.Select(d => d.IsChecked).ToArray()));
@@ -292,7 +292,7 @@ namespace GarroLor.Tests
             await Entrar(Maria, "246810");
             var pagina = await AbrirOutrosServicos();
 
-            await TocarServico(pagina, "Clube de beneficios");
+            await TocarTexto(pagina, "Clube de beneficios");
 
             Assert.Equal(new[] { "https://www.example.com/beneficios" }, Xamarin.Essentials.Browser.Opened.Select(u => u.OriginalString));
             Assert.IsType<OtherServicesPage>(await NoPrincipal(() => PaginaAtual()));
@@ -311,36 +311,6 @@ namespace GarroLor.Tests
         }
 
         #region Ajudantes
-
-        /// <summary>Opens OtherServicesPage through the master menu's command, as the user does.</summary>
-        static async Task<OtherServicesPage> AbrirOutrosServicos()
-        {
-            await Executar(VM<PrismMasterDetailPageViewModel>(Application.Current.MainPage).OtherServicesCommand);
-            return await Esperar<OtherServicesPage>();
-        }
-
-        /// <summary>Opens OtherServicesPage (unless given) and taps the tile with <paramref name="titulo"/>.</summary>
-        static async Task<T> AbrirServico<T>(string titulo, OtherServicesPage servicos = null) where T : Page
-        {
-            await TocarServico(servicos ?? await AbrirOutrosServicos(), titulo);
-            return await Esperar<T>();
-        }
-
-        static Task TocarServico(Page pagina, string titulo) =>
-            NoPrincipal(() => ((IButtonController)Botoes(pagina).Single(b => b.Text == titulo)).SendClicked());
-
-        static IEnumerable<Button> Botoes(Element elemento) => Descendentes<Button>(elemento);
-
-        static IEnumerable<T> Descendentes<T>(Element elemento) where T : Element =>
-            ((IElementController)elemento).LogicalChildren.SelectMany(f => f is T t ? new[] { t } : Descendentes<T>(f));
-
-        /// <summary>Types <paramref name="texto"/> one key at a time, so the masked entries format it as the keyboard does.</summary>
-        static Task Teclar(Page pagina, string nome, string texto) => NoPrincipal(() =>
-        {
-            var entrada = pagina.FindByName<InputView>(nome);
-            foreach (char c in texto)
-                entrada.Text = (entrada.Text ?? "") + c;
-        });
 
         static async Task PreencherDesbloqueio(Page pagina, string numero, string cpf, string nascimento)
         {

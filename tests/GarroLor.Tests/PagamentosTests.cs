@@ -112,7 +112,7 @@ namespace GarroLor.Tests
         {
             var (_, pagina) = await PagarComQrCode("loja=107;valor=1250;parc=1");
 
-            await TocarBotao(pagina, "Salvar e Compartilhar Comprovante");
+            await TocarTexto(pagina, "Salvar e Compartilhar Comprovante");
 
             await Esperar(() => Xamarin.Essentials.Share.Requests.Count == 1, "o pedido de compartilhamento");
             var arquivo = Xamarin.Essentials.Share.Requests[0].File.FullPath;
@@ -200,7 +200,7 @@ namespace GarroLor.Tests
             await Entrar(Maria, SenhaMaria);
             await Executar(Menu().PayBarCodeCommand);
             var pagina = await Esperar<OtherServicesBillPaymentStartPage>();
-            await NoPrincipal(() => Arvore(pagina).OfType<CustomBoletoEntry>().Single().Text = linha);
+            await NoPrincipal(() => Descendentes(pagina).OfType<CustomBoletoEntry>().Single().Text = linha);
 
             await Executar(VM<OtherServicesBillPaymentStartPageViewModel>(pagina).ContinuarCommand);
 
@@ -221,7 +221,7 @@ namespace GarroLor.Tests
             var vm = VM<OtherServicesPixEffectPaymentPageViewModel>(efetivar);
             Assert.Contains(Avisos(), a => a.StartsWith("A chave pertence ao recebedor:") && a.Contains("JOAO DA SILVA SANTOS") && a.Contains("CPF: 123.456.789-09"));
             Assert.Equal("Transferir para a chave CPF", vm.TipoChaveButton);
-            await NoPrincipal(() => Arvore(efetivar).OfType<Entry>().Single(e => e.StyleId == "Senha").Text = SenhaMaria);
+            await NoPrincipal(() => Descendentes(efetivar).OfType<Entry>().Single(e => e.StyleId == "Senha").Text = SenhaMaria);
             Dialogos.ConfirmAnswers.Enqueue(true);
             await Executar(vm.EfetuarPixCommand);
 
@@ -232,7 +232,7 @@ namespace GarroLor.Tests
             Assert.Equal(4459.15m - 50m - 1m, ClienteMaria.Disponivel);
             Assert.Equal(("50,00", "123.456.789-09", "JOAO DA SILVA SANTOS", pix.Id), (rvm.ValorPixFormatado, rvm.ChavePix, rvm.Pix.NomeBeneficiario, rvm.Pix.PixId));
 
-            await TocarBotao(recibo, "Salvar e Compartilhar Comprovante");
+            await TocarTexto(recibo, "Salvar e Compartilhar Comprovante");
             await Esperar(() => Xamarin.Essentials.Share.Requests.Count == 1, "o pedido de compartilhamento");
             var salvo = Assert.Single(await NoPrincipal(() => new Database.DataAccess().GetComprovantes(Maria)));
             Assert.Equal("Comprovante Pix - " + DateTime.Today.ToString("dd/MM/yyyy"), salvo.Titulo);
@@ -288,12 +288,12 @@ namespace GarroLor.Tests
             });
             var servicos = await AbrirOutrosServicos();
 
-            await TocarBotao(servicos, "Comprovantes Pagto");
+            await TocarTexto(servicos, "Comprovantes Pagto");
 
             var pagina = await Esperar<OtherServicesProofPaymentsPage>();
             var vm = VM<OtherServicesProofPaymentsPageViewModel>(pagina);
             Assert.Equal(new[] { "Recente", "Antigo" }, vm.ComprovantesCollection.Select(c => c.Titulo));
-            await NoPrincipal(() => Arvore(pagina).OfType<ListView>().Single().NotifyRowTapped(1, cell: null));
+            await NoPrincipal(() => Descendentes(pagina).OfType<ListView>().Single().NotifyRowTapped(1, cell: null));
             await Esperar(() => Xamarin.Essentials.Share.Requests.Count == 1, "o compartilhamento");
             Assert.EndsWith("Antigo.png", Xamarin.Essentials.Share.Requests[0].File.FullPath);
         }
@@ -304,7 +304,7 @@ namespace GarroLor.Tests
             await Entrar(Maria, SenhaMaria);
             var servicos = await AbrirOutrosServicos();
 
-            await TocarBotao(servicos, "Comprovantes Pagto");
+            await TocarTexto(servicos, "Comprovantes Pagto");
 
             await EsperarAviso("Não existem comprovantes de pagamento até o momento.");
             await Esperar(() => PaginaAtual() == servicos, "a volta a Outros Serviços");
@@ -335,44 +335,16 @@ namespace GarroLor.Tests
         {
             await Executar(Menu().PayPixCommand);
             var pagina = await Esperar<OtherServicesPixPaymentStartPage>();
-            var entrada = await NoPrincipal(() => Arvore(pagina).OfType<CustomChavePixEntry>().Single());
+            var entrada = await NoPrincipal(() => Descendentes(pagina).OfType<CustomChavePixEntry>().Single());
             await NoPrincipal(() => entrada.Text = chave);
             // the entry masks the key half a second after the last key press (a timer that posts the new text)
             await Task.Delay(600);
             await NoPrincipal(() => { });
             await NoPrincipal(() => { });
-            await Teclar(await NoPrincipal(() => Arvore(pagina).OfType<CustomDoubleEntry>().Single()), valor);
+            await Teclar(await NoPrincipal(() => Descendentes(pagina).OfType<CustomDoubleEntry>().Single()), valor);
             return pagina;
         }
 
-        static PrismMasterDetailPageViewModel Menu() =>
-            NoPrincipal(() => (PrismMasterDetailPageViewModel)Application.Current.MainPage.BindingContext).Result;
-
-        static async Task<OtherServicesPage> AbrirOutrosServicos()
-        {
-            await Executar(Menu().OtherServicesCommand);
-            return await Esperar<OtherServicesPage>();
-        }
-
-        /// <summary>Opens Outros Serviços from the menu and taps the tile with <paramref name="servico"/>.</summary>
-        static async Task<T> AbrirServico<T>(string servico) where T : Page
-        {
-            await TocarBotao(await AbrirOutrosServicos(), servico);
-            return await Esperar<T>();
-        }
-
-        static Task TocarBotao(Page pagina, string texto) =>
-            NoPrincipal(() => ((IButtonController)Arvore(pagina).OfType<Button>().First(b => b.Text == texto)).SendClicked());
-
-        /// <summary>Types <paramref name="texto"/> one key at a time, as the keyboard does (the masks react to each).</summary>
-        static async Task Teclar(Entry entrada, string texto)
-        {
-            foreach (char c in texto)
-                await NoPrincipal(() => entrada.Text += c);
-        }
-
-        static IEnumerable<Element> Arvore(Element elemento) =>
-            new[] { elemento }.Concat(((IElementController)elemento).LogicalChildren.SelectMany(Arvore));
 
         #endregion
     }
