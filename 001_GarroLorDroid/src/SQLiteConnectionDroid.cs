@@ -8,7 +8,7 @@ using Xamarin.Forms;
 namespace GarroLor.Droid
 {
     /// <summary>
-    /// Uma única conexão SQLite, no arquivo garrolor.db3 da pasta de dados do app (reaberta se a pasta mudar).
+    /// Uma única conexão SQLite, no arquivo garrolor.db3 da pasta de dados do app.
     /// </summary>
     public class SQLiteConnectionDroid : GarroLor.Interfaces.ISQLiteConnection
     {
@@ -16,18 +16,8 @@ namespace GarroLor.Droid
 
         public SQLiteConnection GetConnection()
         {
-            var path = Path.Combine(FileSystem.AppDataDirectory, "garrolor.db3");
-
             lock (typeof(SQLiteConnectionDroid))
-            {
-                if (_connection == null || _connection.DatabasePath != path)
-                {
-                    _connection?.Close();
-                    _connection = new SQLiteConnection(path);
-                }
-
-                return _connection;
-            }
+                return _connection ?? (_connection = new SQLiteConnection(Path.Combine(FileSystem.AppDataDirectory, "garrolor.db3")));
         }
     }
 }
