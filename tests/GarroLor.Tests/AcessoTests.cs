@@ -48,7 +48,7 @@ namespace GarroLor.Tests
         /// <summary>Opens the saved cards list from the menu and adds a card on AddEditCardsPage.</summary>
         static async Task AdicionarCartao(string nome, string numero, string senha, bool manter = true)
         {
-            await Executar(Menu().ListCommand);
+            await Menu("Adicionar Cartão");
             var lista = await Esperar<SavedCardsListPage>();
             await Executar(VM<SavedCardsListPageViewModel>(lista).AddCommand);
             var pagina = await Esperar<AddEditCardsPage>();
@@ -209,7 +209,7 @@ namespace GarroLor.Tests
 
         static async Task LigarBiometria()
         {
-            await Executar(Menu().OtherServicesCommand);
+            await Menu("Outros Serviços");
             await TocarTexto(await Esperar<OtherServicesPage>(), "Biometria");
             var pagina = await Esperar<OtherServicesFingerPrintAuthentication>();
             CrossFingerprint.Current.Results.Enqueue(new FingerprintAuthenticationResult { Status = FingerprintAuthenticationResultStatus.Succeeded });
@@ -239,7 +239,7 @@ namespace GarroLor.Tests
         {
             await Entrar(Maria, SenhaMaria);
 
-            await Executar(Menu().OtherServicesCommand);
+            await Menu("Outros Serviços");
             await TocarTexto(await Esperar<OtherServicesPage>(), "Biometria");
 
             await EsperarAviso("O seu aparelho ou não suporta o uso de Biometria");
@@ -322,11 +322,23 @@ namespace GarroLor.Tests
         #region J8, J9, J10 menu
 
         [Fact]
+        public async Task The_menu_of_a_plain_card_shows_only_the_entries_its_options_allow()
+        {
+            await Entrar(Jose, SenhaJose, manterConectado: false);
+
+            var entradas = await NoPrincipal(() => Descendentes(((MasterDetailPage)Application.Current.MainPage).Master)
+                .OfType<Button>().Where(b => b.IsVisible).Select(b => b.Text).ToList());
+
+            Assert.Equal(new[] { "Principal", "Faturas", "Últimos Lançamentos", "Onde Comprar", "Outros Serviços", "Fale Conosco",
+                "Adicionar Cartão", "Trocar Cartão", "Conexão Automática", "Política de Privacidade", "Sair" }, entradas);
+        }
+
+        [Fact]
         public async Task Logging_out_returns_to_the_login_with_the_kept_card_ready_to_enter_again()
         {
             await Entrar(Maria, SenhaMaria);
 
-            await Executar(Menu().CloseCommand);
+            await Menu("Sair");
 
             var vm = VM<LoginPageViewModel>(await Esperar<LoginPage>());
             Assert.Equal(Maria, vm.Cartao.Numero.Replace(".", ""));
@@ -340,7 +352,7 @@ namespace GarroLor.Tests
         {
             await Entrar(Maria, SenhaMaria);
 
-            await Executar(Menu().ChangeCardCommand);
+            await Menu("Trocar Cartão");
 
             Assert.True(VM<LoginPageViewModel>(await Esperar<LoginPage>()).CartaoEnabled);
             Reabrir();
@@ -354,7 +366,7 @@ namespace GarroLor.Tests
             await AdicionarCartao("José", Jose, SenhaJose);
             await EsperarAviso("Cartão adicionado com sucesso.");
 
-            await Executar(Menu().ChangeCardCommand);
+            await Menu("Trocar Cartão");
 
             Assert.Equal(2, VM<SavedCardsLoginPageViewModel>(await Esperar<SavedCardsLoginPage>()).SavedCardsCollection.Count);
         }
@@ -364,7 +376,7 @@ namespace GarroLor.Tests
         {
             await Entrar(Maria, SenhaMaria);
 
-            await Executar(Menu().PoliticaCommand);
+            await Menu("Política de Privacidade");
 
             await Esperar(() => Xamarin.Essentials.Browser.Opened.Any(), "o navegador");
             Assert.Equal("https://www.example.com/privacidade", Xamarin.Essentials.Browser.Opened.Single().ToString());
@@ -425,7 +437,7 @@ namespace GarroLor.Tests
 
             await EsperarAviso("Cartão atualizado com sucesso.");
             var lista = await Esperar<SavedCardsListPage>();
-            await Executar(Menu().ListCommand);
+            await Menu("Adicionar Cartão");
             await Esperar(() => VM<SavedCardsListPageViewModel>(PaginaAtual()).SavedCardsCollection.Any(c => c.NomeInterno == "CARTÃO DO JOSÉ"), "o novo nome");
         }
 

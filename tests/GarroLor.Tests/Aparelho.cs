@@ -186,18 +186,19 @@ namespace GarroLor.Tests
         public static IEnumerable<Element> Descendentes(Element elemento) =>
             ((IElementController)elemento).LogicalChildren.SelectMany(f => new[] { f }.Concat(Descendentes(f)));
 
-        /// <summary>Clicks the button of the page that shows <paramref name="texto"/>.</summary>
+        /// <summary>Clicks the button of the page that shows <paramref name="texto"/> (a hidden one cannot be clicked).</summary>
         public static Task TocarTexto(Page pagina, string texto) =>
-            NoPrincipal(() => ((IButtonController)Descendentes(pagina).OfType<Button>().First(b => b.Text == texto)).SendClicked());
+            NoPrincipal(() => ((IButtonController)Descendentes(pagina).OfType<Button>().First(b => b.Text == texto && b.IsVisible)).SendClicked());
 
-        /// <summary>The view model of the master menu (the flyout at the root once logged in).</summary>
-        public static ViewModels.PrismMasterDetailPageViewModel Menu() =>
-            (ViewModels.PrismMasterDetailPageViewModel)Application.Current.MainPage.BindingContext;
+        /// <summary>Clicks the entry of the side menu (the flyout's Master, at the root once logged in) that shows
+        /// <paramref name="texto"/>, as the user does.</summary>
+        public static Task Menu(string texto) =>
+            TocarTexto(((MasterDetailPage)Application.Current.MainPage).Master, texto);
 
-        /// <summary>Opens OtherServicesPage through the master menu's command, as the user does.</summary>
+        /// <summary>Opens OtherServicesPage through the side menu, as the user does.</summary>
         public static async Task<OtherServicesPage> AbrirOutrosServicos()
         {
-            await Executar(Menu().OtherServicesCommand);
+            await Menu("Outros Serviços");
             return await Esperar<OtherServicesPage>();
         }
 

@@ -71,7 +71,7 @@ namespace GarroLor.Tests
             await Entrar(Maria, SenhaMaria);
             Servidor.Dados.BuscarCartao(Maria).cartao.Senha = "999999";
 
-            await Executar(VM<PrismMasterDetailPageViewModel>((Page)Application.Current.MainPage).HomeCommand);
+            await Menu("Principal");
 
             await Esperar<LoginPage>();
             await EsperarAviso("Não foi possível fazer o reload do app.");
@@ -157,10 +157,11 @@ namespace GarroLor.Tests
         [Fact]
         public async Task Virtual_card_with_the_password_shows_the_card_the_number_QR_and_the_Elo_card()
         {
-            var inicio = await Entrar(Maria, SenhaMaria);
-            await Executar(VM<GreetingPageViewModel>(inicio).TapCommand, "CardIcon");
+            await Entrar(Maria, SenhaMaria);
+            await Menu("Cartão Virtual Elo");
             var pagina = await Esperar<CardPage>();
             var vm = VM<CardPageViewModel>(pagina);
+            Assert.True(Seguro(), "a tela do cartão não pode ser capturada");
             // The code-built page names no view: the password entry and its eye icon are found in the tree.
             var senha = await NoPrincipal(() => Descendentes(pagina).OfType<Entry>().Single());
             var olho = await NoPrincipal(() => ((Layout<View>)senha.Parent).Children.OfType<Image>().Last());
@@ -191,14 +192,20 @@ namespace GarroLor.Tests
             await Executar(vm.CopyCardEloCommand);
             await EsperarAviso("Número do cartão copiado com sucesso.");
             Assert.Equal("6504850000001236", await Xamarin.Essentials.Clipboard.GetTextAsync());
+
+            await Menu("Principal");
+            await Esperar<GreetingPage>();
+            Assert.False(Seguro(), "fora do cartão a tela volta a poder ser capturada");
         }
+
+        static bool Seguro() => GarroLor.Droid.MainActivity.Instance.Window.Attributes.Flags.HasFlag(Android.Views.WindowManagerFlags.Secure);
 
         [Fact]
         public async Task First_visit_to_the_virtual_card_requests_the_Elo_card_and_goes_back()
         {
-            var inicio = await Tela.EntrarCom(Maria, SenhaMaria, c => c.CartaoVirtual = null);
+            await Tela.EntrarCom(Maria, SenhaMaria, c => c.CartaoVirtual = null);
 
-            await Executar(VM<GreetingPageViewModel>(inicio).TapCommand, "CardIcon");
+            await Menu("Cartão Virtual Elo");
 
             await EsperarAviso("Cartão virtual solicitado com sucesso.");
             await EsperarAviso("AVISO: Solicitação registrada.");

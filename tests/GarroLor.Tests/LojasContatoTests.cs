@@ -27,7 +27,7 @@ namespace GarroLor.Tests
             await Entrar(Maria, SenhaMaria);
             Plugin.Geolocator.CrossGeolocator.Current.CurrentPosition = gps;
             Plugin.Geolocator.CrossGeolocator.Current.IsGeolocationEnabled = gpsLigado;
-            await Executar(await NoPrincipal(() => Menu().StoresCommand));
+            await Menu("Onde Comprar");
             var vm = VM<StoresFilterPageViewModel>(await Esperar<StoresFilterPage>());
             await Esperar(() => vm.AtividadesCollection?.Count > 1 && Dialogos.LoadingText == null, "o filtro montado");
             return vm;
@@ -78,7 +78,7 @@ namespace GarroLor.Tests
             await Esperar<GreetingPage>(30);
             Plugin.Geolocator.CrossGeolocator.Current.CurrentPosition = Pinheiros;
 
-            await Executar(await NoPrincipal(() => Menu().StoresCommand));
+            await Menu("Onde Comprar");
 
             var lista = await Esperar<StoresPage>();
             await Esperar(() => VM<StoresPageViewModel>(lista).LojasCollection?.Count == 7 && Dialogos.LoadingText == null, "todas as lojas");
@@ -138,7 +138,7 @@ namespace GarroLor.Tests
         static async Task<ContactPage> AbrirContato(string numero, string senha)
         {
             await Entrar(numero, senha);
-            await Executar(await NoPrincipal(() => Menu().FaleConoscoCommand));
+            await Menu("Fale Conosco");
             return await Esperar<ContactPage>();
         }
 

@@ -51,7 +51,7 @@ namespace GarroLor.Tests
             Assert.Equal("", await NoPrincipal(() => vm.SenhaAtual));
             Assert.Equal("135246", Servidor.Dados.BuscarCartao(Maria).cartao.Senha);
 
-            await Executar(VM<PrismMasterDetailPageViewModel>(Application.Current.MainPage).ChangeCardCommand);
+            await Menu("Trocar Cartão");
             var login = await Esperar<LoginPage>();
             await Digitar(login, "Numero", Maria);
             await Digitar(login, "Senha", "135246");
@@ -81,17 +81,24 @@ namespace GarroLor.Tests
         }
 
         [Fact]
-        public async Task Block_switch_blocks_and_then_unblocks_the_card_account()
+        public async Task Block_switch_blocks_and_on_a_later_visit_unblocks_the_card_account()
         {
             await Entrar(Maria, "246810");
             var pagina = await AbrirServico<OtherServicesBlockCardPage>("Bloqueio Conta Cartão");
-            var vm = VM<OtherServicesBlockCardPageViewModel>(pagina);
             var chave = pagina.FindByName<Switch>("toggled");
 
             await NoPrincipal(() => chave.IsToggled = true);
             await EsperarAviso("Sua Conta Cartão foi bloqueada com sucesso.");
             Assert.Equal("Bloqueada", Servidor.Dados.BuscarCartao(Maria).cliente.StatusConta);
+
+            await Menu("Principal");
+            await Esperar<GreetingPage>();
+            pagina = await AbrirServico<OtherServicesBlockCardPage>("Bloqueio Conta Cartão");
+            var vm = VM<OtherServicesBlockCardPageViewModel>(pagina);
+            chave = pagina.FindByName<Switch>("toggled");
+            Assert.True(await NoPrincipal(() => chave.IsToggled));
             Assert.Equal("Conta\nCartão\nBloqueada", await NoPrincipal(() => vm.TextoSwitch));
+            Assert.Empty(Falhas);
 
             await NoPrincipal(() => chave.IsToggled = false);
             await EsperarAviso("Sua Conta Cartão foi desbloqueada com sucesso.");
@@ -304,7 +311,7 @@ namespace GarroLor.Tests
             await Entrar(Maria, "246810");
             await AbrirServico<OtherServicesChangePWDPage>("Alterar Senha");
 
-            await Executar(VM<PrismMasterDetailPageViewModel>(Application.Current.MainPage).HomeCommand);
+            await Menu("Principal");
 
             var inicio = await Esperar<GreetingPage>();
             Assert.Single(await NoPrincipal(() => inicio.Navigation.NavigationStack.ToList()));

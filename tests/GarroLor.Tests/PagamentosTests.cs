@@ -98,7 +98,7 @@ namespace GarroLor.Tests
             await Entrar(Maria, SenhaMaria);
             GarroLor.Droid.QrBarcodeScanning.InFrontOfCamera = qrCode;
 
-            await Executar(Menu().PayQrCodeCommand);
+            await Menu("Pagto Com QRCode");
 
             await Esperar(() => PaginaAtual() is OtherServicesPage && Dialogos.LoadingText == null, "a volta a Outros Serviços");
             if (aviso != null)
@@ -150,7 +150,7 @@ namespace GarroLor.Tests
             string barras = CodigoBoleto.CodigoBarras("341", DateTime.Today.AddDays(10), 180.75m, "55501");
             await Entrar(Maria, SenhaMaria);
             await Xamarin.Essentials.Clipboard.SetTextAsync(CodigoBoleto.Formatar(CodigoBoleto.Linha(barras)));
-            await Executar(Menu().PayBarCodeCommand);
+            await Menu("Pagamento de Contas");
             var inicio = VM<OtherServicesBillPaymentStartPageViewModel>(await Esperar<OtherServicesBillPaymentStartPage>());
 
             await Executar(inicio.PasteTextCommand);
@@ -179,7 +179,7 @@ namespace GarroLor.Tests
         {
             string barras = CodigoBoleto.CodigoBarras("237", DateTime.Today.AddDays(3), 99.90m, "777");
             await Entrar(Maria, SenhaMaria);
-            await Executar(Menu().PayBarCodeCommand);
+            await Menu("Pagamento de Contas");
             var inicio = VM<OtherServicesBillPaymentStartPageViewModel>(await Esperar<OtherServicesBillPaymentStartPage>());
             GarroLor.Droid.QrBarcodeScanning.InFrontOfCamera = barras;
 
@@ -198,7 +198,7 @@ namespace GarroLor.Tests
         public async Task Boleto_line_with_the_wrong_length_or_characters_is_refused_before_the_server(string linha, string aviso)
         {
             await Entrar(Maria, SenhaMaria);
-            await Executar(Menu().PayBarCodeCommand);
+            await Menu("Pagamento de Contas");
             var pagina = await Esperar<OtherServicesBillPaymentStartPage>();
             await NoPrincipal(() => Descendentes(pagina).OfType<CustomBoletoEntry>().Single().Text = linha);
 
@@ -320,7 +320,7 @@ namespace GarroLor.Tests
             await Entrar(Maria, SenhaMaria);
             GarroLor.Droid.QrBarcodeScanning.InFrontOfCamera = qrCode;
             Dialogos.ConfirmAnswers.Enqueue(true);
-            await Executar(Menu().PayQrCodeCommand);
+            await Menu("Pagto Com QRCode");
             var pagina = await Esperar<OtherServicesPayQrCodePage>();
             var vm = VM<OtherServicesPayQrCodePageViewModel>(pagina);
             await Esperar(() => vm.MostrarLoja && vm.ParcelamentoSelected != null && Dialogos.LoadingText == null, "a loja confirmada e o parcelamento");
@@ -333,7 +333,7 @@ namespace GarroLor.Tests
         /// <summary>Opens Pix from the menu and types the key and the amount.</summary>
         static async Task<OtherServicesPixPaymentStartPage> IniciarPix(string chave, string valor)
         {
-            await Executar(Menu().PayPixCommand);
+            await Menu("Transferência Pix");
             var pagina = await Esperar<OtherServicesPixPaymentStartPage>();
             var entrada = await NoPrincipal(() => Descendentes(pagina).OfType<CustomChavePixEntry>().Single());
             await NoPrincipal(() => entrada.Text = chave);

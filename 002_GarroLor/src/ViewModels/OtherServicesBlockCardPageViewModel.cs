@@ -86,6 +86,7 @@ namespace GarroLor.ViewModels
             _textoSwitch = String.Empty;
             _canExecute = true;
             Titulo = "Bloquear Conta Cartão";
+            Cliente = Acesso.Cliente;
             ToggleSwitchCommand = new Command(ToggleSwitch);
 
             // Icones
@@ -115,7 +116,6 @@ namespace GarroLor.ViewModels
         public override void OnNavigatedTo(INavigationParameters parameters)
         {
             _dataAccess.SetCurrentPage("otherservicesBconta");
-            Cliente = Acesso.Cliente;
             SetControls(Cliente.Conta.StatusConta);             // Seta Status da Conta ao entrar o tela
         }
 

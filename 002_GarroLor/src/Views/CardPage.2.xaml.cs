@@ -471,12 +471,11 @@ namespace GarroLor.Views
         /// </summary>  
         protected override async void OnAppearing()
         {
-            //Added to avoid the page goes to black if the Secure Flag is set on  
-            //Android  
+            //Set the Secure flag on Android to avoid screenshot of the Card  
             if (DeviceInfo.Platform == DevicePlatform.Android && Device.Idiom == TargetIdiom.Phone)
             {
                 var platformSpecific = DependencyService.Get<ISecureScreen>();
-                platformSpecific.ClearSecure();
+                platformSpecific.SetSecure();
             }
             base.OnAppearing();
             SenhaCartao.IsVisible = true;
@@ -487,11 +486,12 @@ namespace GarroLor.Views
         /// </summary>  
         protected override void OnDisappearing()
         {
-            //Set the Secure flag on Android to avoid screenshot of the Card  
+            //Added to avoid the page goes to black if the Secure Flag is set on  
+            //Android  
             if (DeviceInfo.Platform == DevicePlatform.Android && Device.Idiom == TargetIdiom.Phone)
             {
                 var platformSpecific = DependencyService.Get<ISecureScreen>();
-                platformSpecific.SetSecure();
+                platformSpecific.ClearSecure();
             }
             base.OnDisappearing();
             SenhaCartao.IsVisible = false;

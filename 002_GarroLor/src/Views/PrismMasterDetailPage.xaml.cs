@@ -13,6 +13,9 @@ namespace GarroLor.Views
             // Must run before any named XAML element is used.
             InitializeComponent();
             ((ContentPage)Master).ControlTemplate = CreateGradientTemplate();
+            // The template takes the menu's content out of the inherited view model, which the page
+            // only hands on again when its own binding context is set.
+            Master.BindingContext = BindingContext;
         }
 
         /// <summary>

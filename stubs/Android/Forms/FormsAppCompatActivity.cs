@@ -96,8 +96,18 @@ namespace Xamarin.Forms.Platform.Android
 
         static void Disappear(Page page)
         {
-            if (page != null)
-                ((IPageController)page).SendDisappearing();
+            if (page == null)
+                return;
+            ((IPageController)page).SendDisappearing();
+            // A main page taken off the application tells it nothing: its detail and menu leave the screen here.
+            if (page is FlyoutPage masterDetailPage)
+                DisappearParts(masterDetailPage);
+        }
+
+        static void DisappearParts(FlyoutPage masterDetailPage)
+        {
+            Disappear(masterDetailPage.Detail);
+            Disappear(masterDetailPage.Flyout);
         }
 
         void OnPageAppearing(object sender, Page page)
@@ -159,10 +169,7 @@ namespace Xamarin.Forms.Platform.Android
         void OnPageDisappearing(object sender, Page page)
         {
             if (page is FlyoutPage masterDetailPage)
-            {
-                Disappear(masterDetailPage.Detail);
-                Disappear(masterDetailPage.Flyout);
-            }
+                DisappearParts(masterDetailPage);
         }
 
         /// <summary>Inside a container on screen, the page shown changes from one to the other.</summary>
