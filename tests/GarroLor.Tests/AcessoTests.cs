@@ -50,7 +50,7 @@ namespace GarroLor.Tests
         {
             await Menu("Adicionar Cartão");
             var lista = await Esperar<SavedCardsListPage>();
-            await Executar(VM<SavedCardsListPageViewModel>(lista).AddCommand);
+            await TocarTexto(lista, "Adicionar Novo Cartão");
             var pagina = await Esperar<AddEditCardsPage>();
             await Digitar(pagina, "NomeCartao", nome);
             await Digitar(pagina, "NumeroCartao", numero);
@@ -182,7 +182,7 @@ namespace GarroLor.Tests
         {
             var escolha = await DoisCartoesSalvos();
 
-            await Executar(VM<SavedCardsLoginPageViewModel>(escolha).NewCardCommand);
+            await TocarTexto(escolha, "Informar Novo Cartão");
 
             await EsperarAviso("Você pode informar um novo cartão");
             var vm = VM<LoginPageViewModel>(await Esperar<LoginPage>());

@@ -242,7 +242,7 @@ namespace GarroLor.Tests
             await Teclar(validar, "Numero", Antonio);
             await Teclar(validar, "Valor", "15000");
             await Digitar(validar, "SenhaCartao", "246810");
-            await Executar(VM<OtherServicesValidateTransferLimitPageViewModel>(validar).ConfirmCommand);
+            await TocarTexto(validar, "Confirmar Transferência");
 
             var transferir = await Esperar<OtherServicesTransferLimitPage>();
             var vm = VM<OtherServicesTransferLimitPageViewModel>(transferir);
@@ -273,7 +273,7 @@ namespace GarroLor.Tests
             await Teclar(validar, "Numero", numero);
             await Teclar(validar, "Valor", valor);
             await Digitar(validar, "SenhaCartao", senha);
-            await Executar(VM<OtherServicesValidateTransferLimitPageViewModel>(validar).ConfirmCommand);
+            await TocarTexto(validar, "Confirmar Transferência");
 
             await EsperarAviso(aviso);
             Assert.IsType<OtherServicesValidateTransferLimitPage>(await NoPrincipal(() => PaginaAtual()));

@@ -151,11 +151,12 @@ namespace GarroLor.Tests
             await Entrar(Maria, SenhaMaria);
             await Xamarin.Essentials.Clipboard.SetTextAsync(CodigoBoleto.Formatar(CodigoBoleto.Linha(barras)));
             await Menu("Pagamento de Contas");
-            var inicio = VM<OtherServicesBillPaymentStartPageViewModel>(await Esperar<OtherServicesBillPaymentStartPage>());
+            var inicio = await Esperar<OtherServicesBillPaymentStartPage>();
+            var colar = VM<OtherServicesBillPaymentStartPageViewModel>(inicio);
 
-            await Executar(inicio.PasteTextCommand);
-            await Esperar(() => inicio.LinhaDigitavel != null, "a linha colada");
-            await Executar(inicio.ContinuarCommand);
+            await Executar(colar.PasteTextCommand);
+            await Esperar(() => colar.LinhaDigitavel != null, "a linha colada");
+            await TocarTexto(inicio, "Continuar");
             var pagina = await Esperar<OtherServicesPayBarCodePage>();
             var vm = VM<OtherServicesPayBarCodePageViewModel>(pagina);
             await EsperarAviso("Boleto recuperado com sucesso.");
@@ -202,7 +203,7 @@ namespace GarroLor.Tests
             var pagina = await Esperar<OtherServicesBillPaymentStartPage>();
             await NoPrincipal(() => Descendentes(pagina).OfType<CustomBoletoEntry>().Single().Text = linha);
 
-            await Executar(VM<OtherServicesBillPaymentStartPageViewModel>(pagina).ContinuarCommand);
+            await TocarTexto(pagina, "Continuar");
 
             await EsperarAviso(aviso);
             Assert.Empty(Servidor.Dados.Boletos);
@@ -215,7 +216,7 @@ namespace GarroLor.Tests
             await Entrar(Maria, SenhaMaria);
             var inicio = await IniciarPix("12345678909", "5000");
             Dialogos.ConfirmAnswers.Enqueue(true);
-            await Executar(VM<OtherServicesPixPaymentStartPageViewModel>(inicio).ContinuarCommand);
+            await TocarTexto(inicio, "Continuar");
 
             var efetivar = await Esperar<OtherServicesPixEffectPaymentPage>();
             var vm = VM<OtherServicesPixEffectPaymentPageViewModel>(efetivar);
@@ -249,7 +250,7 @@ namespace GarroLor.Tests
             await Entrar(Maria, SenhaMaria);
             var inicio = await IniciarPix(chave, "1000");
 
-            await Executar(VM<OtherServicesPixPaymentStartPageViewModel>(inicio).ContinuarCommand);
+            await TocarTexto(inicio, "Continuar");
 
             await EsperarAviso(recebedor);
             Assert.Contains(Avisos(), a => a.Contains(tipoEChave));
@@ -269,7 +270,7 @@ namespace GarroLor.Tests
             await Entrar(Maria, SenhaMaria);
             var inicio = await IniciarPix(chave, valor);
 
-            await Executar(VM<OtherServicesPixPaymentStartPageViewModel>(inicio).ContinuarCommand);
+            await TocarTexto(inicio, "Continuar");
 
             await EsperarAviso(aviso);
             Assert.DoesNotContain(Avisos(), a => a.StartsWith("A chave pertence ao recebedor"));
