@@ -29,13 +29,13 @@ namespace GarroLor.Custom
             else if (e.OldTextValue != null)
             {
                 /* PARA BOLETOS XXXXX.XXXXX XXXXX.XXXXXX XXXXX.XXXXXX X KNNNNNNNNNNNNNN */
-                if (e.NewTextValue.Length == 54 && e.OldTextValue.Length == 0)
+                if (e.NewTextValue.Length == 47 && e.OldTextValue.Length == 0)
                 {
                     string ne = e.NewTextValue;
 
-                    // Slices 5,5,5,6,5,6,5,6,5,1 and the rest, joined by dots, spaces and a dash;
-                    // fewer than 49 characters would throw, so the length test guards it.
-                    string newText = ne.Substring(0, 5) + "." + ne.Substring(5, 5) + " " + ne.Substring(10, 5) + "." + ne.Substring(15, 6) + " " + ne.Substring(21, 5) + "." + ne.Substring(26, 6) + " " + ne.Substring(32, 5) + "." + ne.Substring(37, 6) + " " + ne.Substring(43, 5) + "." + ne.Substring(48, 1) + "-" + ne.Substring(49);
+                    // Slices 5,5,5,6,5,6,1 and the rest, joined by dots and spaces;
+                    // fewer than 33 characters would throw, so the length test guards it.
+                    string newText = ne.Substring(0, 5) + "." + ne.Substring(5, 5) + " " + ne.Substring(10, 5) + "." + ne.Substring(15, 6) + " " + ne.Substring(21, 5) + "." + ne.Substring(26, 6) + " " + ne.Substring(32, 1) + " " + ne.Substring(33);
                     entry.Text = newText;
                 }
                 /* PARA BOLETOS 8XXXXXXX XXXXXXX XXXXXXX X XXXXXXX X */
