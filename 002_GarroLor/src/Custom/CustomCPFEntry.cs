@@ -1,3 +1,4 @@
+using System.Linq;
 using GarroLor.Enum;
 using GarroLor.Models;
 using Xamarin.Forms;
@@ -34,12 +35,13 @@ namespace GarroLor.Custom
 
             if (e.OldTextValue != null)
             {
-                // A 14-character value arriving at once into an empty box is treated as a paste
-                // and re-masked from its first 11 characters.
-                if (e.NewTextValue.Length == 14 && e.OldTextValue.Length == 0)
+                // An 11- or 14-character value arriving at once into an empty box is treated as a
+                // paste and re-masked from its 11 digits.
+                var digits = new string(e.NewTextValue.Where(char.IsDigit).ToArray());
+                if ((e.NewTextValue.Length == 14 || e.NewTextValue.Length == 11) && e.OldTextValue.Length == 0 && digits.Length == 11)
                 {
                     //Validação CPF ao colar
-                    var format = $"{e.NewTextValue.Substring(0, 3)}.{e.NewTextValue.Substring(3, 3)}.{e.NewTextValue.Substring(6, 3)}-{e.NewTextValue.Substring(9, 2)}";
+                    var format = $"{digits.Substring(0, 3)}.{digits.Substring(3, 3)}.{digits.Substring(6, 3)}-{digits.Substring(9, 2)}";
                     entry.Text = format;
                 }
                 else if (e.NewTextValue.Length > e.OldTextValue.Length)
