@@ -21,8 +21,8 @@ namespace GarroLor.Custom
     public class CustomDueGrid : Grid
     {
         /// <summary>
-        /// The change callback rebuilds the whole list; each new collection appends another scroll
-        /// view to Children, and edits inside the same collection never trigger a rebuild.
+        /// The change callback rebuilds the whole list; each new collection replaces the previous
+        /// scroll view in Children, and edits inside the same collection never trigger a rebuild.
         /// </summary>
         public static readonly BindableProperty ItemsSourceProperty = BindableProperty.Create("ItemsSource", typeof(ObservableCollection<Vencimento>), typeof(CustomDueGrid), null, BindingMode.TwoWay, null, (bindable, oldValue, newValue) => ((CustomDueGrid)bindable).OnItemsSourceChanged() , null, null, null);
         public static readonly BindableProperty NavigationServiceProperty = BindableProperty.Create(nameof(NavigationService), typeof(INavigationService), typeof(CustomDueGrid), null, BindingMode.TwoWay);
@@ -48,6 +48,7 @@ namespace GarroLor.Custom
 
         private void OnItemsSourceChanged()
         {
+            Children.Clear();
             if (ItemsSource == null)
                 return;
 
