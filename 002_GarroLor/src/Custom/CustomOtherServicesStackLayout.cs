@@ -56,14 +56,16 @@ namespace GarroLor.Custom
             set => SetValue(UrlExternalItemBackgroundColorProperty, value);
         }
 
+        private StackLayout currentLayout;
+
         public CustomOtherServicesStackLayout()
         {
             ItemDataTemplate = new DataTemplate();
         }
 
         /// <summary>
-        /// Each call appends a fresh grid to Children and never removes the old one, so assigning
-        /// ItemsSource twice shows two sets of tiles.
+        /// Each call removes the grid added by the previous call and appends a fresh one, so only
+        /// one set of tiles is shown.
         /// </summary>
         private void OnItemsSourceChanged()
         {
@@ -246,6 +248,9 @@ namespace GarroLor.Custom
             };
 
             layoutMaster.Children.Add(gridMaster);
+            if (currentLayout != null)
+                Children.Remove(currentLayout);
+            currentLayout = layoutMaster;
             Children.Add(layoutMaster);
         }
     }
