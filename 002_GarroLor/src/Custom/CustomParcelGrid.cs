@@ -19,12 +19,20 @@ namespace GarroLor.Custom
             set => SetValue(ItemsSourceProperty, value);
         }
 
+        private ScrollView currentScrollView;
+
         /// <summary>
-        /// Each call appends a new ScrollView to Children without clearing the old one, so a second
-        /// assignment stacks a second table beneath.
+        /// Each call removes the ScrollView added by the previous call and, when a collection is set,
+        /// appends a new one to Children.
         /// </summary>
         private void OnItemsSourceChanged()
         {
+            if (currentScrollView != null)
+            {
+                Children.Remove(currentScrollView);
+                currentScrollView = null;
+            }
+
             if (ItemsSource == null)
                 return;
 
@@ -151,6 +159,7 @@ namespace GarroLor.Custom
                 Content = gridMaster,
             };
 
+            currentScrollView = scrollview;
             Children.Add(scrollview);
 
         }
