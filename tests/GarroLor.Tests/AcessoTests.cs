@@ -397,6 +397,8 @@ namespace GarroLor.Tests
             await EsperarAviso("Cadastro realizado com sucesso.");
             var lista = await Esperar<SavedCardsListPage>();
             await Esperar(() => VM<SavedCardsListPageViewModel>(lista).SavedCardsCollection.Any(c => c.Numero == Jose), "o novo cartão na lista");
+            // The list is shown once, not the old one with the new one below it.
+            Assert.Single(await NoPrincipal(() => Descendentes(lista).OfType<Custom.CustomSavedCardsGrid>().Single().Children));
         }
 
         [Theory]

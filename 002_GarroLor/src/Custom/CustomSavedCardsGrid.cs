@@ -21,6 +21,7 @@ namespace GarroLor.Custom
     {
         private readonly DataAccess _dataAccess = new DataAccess();
         private DigitalPrint _digitalPrint;
+        private ScrollView _scrollView;
 
         /// <summary>
         /// Rows are rebuilt only when the collection itself is reassigned. Adding or removing items
@@ -279,6 +280,9 @@ namespace GarroLor.Custom
             scrollView.Content = stackLayout;
 
 
+            if (_scrollView != null)
+                Children.Remove(_scrollView);
+            _scrollView = scrollView;
             Children.Add(scrollView);
         }
 
