@@ -1,5 +1,6 @@
 using GarroLor.Models.Interfaces;
 using System;
+using System.Globalization;
 using System.Threading.Tasks;
 using System.Xml;
 
@@ -75,13 +76,10 @@ namespace GarroLor.Models
         /// </summary>
         private async Task<string> ValidaPagamento()
         {
-            // Removes "R$" and turns the decimal comma into a point. Thousands separators are not
-            // handled, so "R$ 1.234,56" would not parse as expected.
-            var valorFatura = ValorFatura.Replace("R$", "").Replace(",", ".").Replace(",", ".");
-            // Convert.ToDecimal uses the current culture, so whether "." is read as the decimal
-            // separator depends on the device locale.
-            var valorPago = Convert.ToDecimal(TotalPagamentoFaturaAnterior.Replace("R$", "").Replace(",", ".").Replace(",", "."));
-            var tamanho = Convert.ToDecimal(valorFatura);
+            // Removes "R$"; amounts are read in the Brazilian format ("1.234,56") whatever the
+            // device locale, and an empty or unreadable amount counts as zero.
+            var valorPago = ParseValor(TotalPagamentoFaturaAnterior);
+            var tamanho = ParseValor(ValorFatura);
 
             if (valorPago == 0)
             {
@@ -101,6 +99,13 @@ namespace GarroLor.Models
                 CorFatura = "#f57c00";
                 return await Task.FromResult("PAGO PARCIAL");
             }
+        }
+
+        private static decimal ParseValor(string valor)
+        {
+            decimal resultado;
+            decimal.TryParse((valor ?? "").Replace("R$", ""), NumberStyles.Number, new CultureInfo("pt-BR"), out resultado);
+            return resultado;
         }
 
         #endregion
