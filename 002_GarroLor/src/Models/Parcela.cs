@@ -1,6 +1,7 @@
 using System;
 using System.Xml;
 using System.Linq;
+using System.Globalization;
 
 using GarroLor.Models.Interfaces;
 using GarroLor.Custom;
@@ -59,8 +60,9 @@ namespace GarroLor.Models
             this.IconeLocalPagamento = "ic_pin_drop_" + this.IconeColor + "_600_18dp.png";
 
             //---------- Verificar se o ícone de visualizar deve aparecer conforme o valor do desconto e pagamento ----------//
-            var vlPagamento = double.Parse(this.ValorPagamento.ToLower().Replace("r$", ""));
-            var vlDesconto = double.Parse(this.ValorDesconto.ToLower().Replace("r$", ""));
+            // An empty or unreadable amount counts as 0.
+            double.TryParse(this.ValorPagamento.ToLower().Replace("r$", ""), NumberStyles.Any, CultureInfo.GetCultureInfo("pt-BR"), out double vlPagamento);
+            double.TryParse(this.ValorDesconto.ToLower().Replace("r$", ""), NumberStyles.Any, CultureInfo.GetCultureInfo("pt-BR"), out double vlDesconto);
 
             // The view icon appears when something was paid or discounted.
             if (vlPagamento > 0 || vlDesconto > 0)
