@@ -95,7 +95,7 @@ namespace GarroLor.Services
             XmlDocument carnes = new XmlDocument();
             // Reads Acesso.Configuracao.Grupo, so the configuration must be loaded before this is
             // called.
-            string xml = XMLBuilder.BuildPaymentCardsRequest(Acesso.Configuracao.Grupo);
+            string xml = Acesso.Cliente == null ? "" : XMLBuilder.BuildPaymentCardsRequest(Acesso.Configuracao.Grupo);
 
             try
             {
@@ -137,7 +137,7 @@ namespace GarroLor.Services
         public XmlDocument GetFaturas()
         {
             XmlDocument faturas = new XmlDocument();
-            string xml = XMLBuilder.BuildInvoicesRequest(Acesso.Configuracao.Grupo);
+            string xml = Acesso.Cliente == null ? "" : XMLBuilder.BuildInvoicesRequest(Acesso.Configuracao.Grupo);
 
             try
             {
@@ -181,7 +181,7 @@ namespace GarroLor.Services
             XmlDocument lancamentos = new XmlDocument();
             // int.Parse runs before the try. A missing or non-numeric QtdeDiasLancamentos throws
             // ArgumentNullException or FormatException, and no request is sent.
-            string xml = XMLBuilder.BuildLastEntriesRequest(Acesso.Configuracao.Grupo, int.Parse(Acesso.Configuracao.QtdeDiasLancamentos));
+            string xml = Acesso.Cliente == null ? "" : XMLBuilder.BuildLastEntriesRequest(Acesso.Configuracao.Grupo, int.Parse(Acesso.Configuracao.QtdeDiasLancamentos));
 
             try
             {
@@ -203,7 +203,7 @@ namespace GarroLor.Services
             XmlDocument pontos = new XmlDocument();
             // QtdeDiasPontos follows the same rule: it must be a numeric string, or parsing throws
             // before any request is built.
-            string xml = XMLBuilder.BuildPointsRequest(Acesso.Configuracao.Grupo, int.Parse(Acesso.Configuracao.QtdeDiasPontos));
+            string xml = Acesso.Cliente == null ? "" : XMLBuilder.BuildPointsRequest(Acesso.Configuracao.Grupo, int.Parse(Acesso.Configuracao.QtdeDiasPontos));
 
             try
             {
@@ -223,7 +223,7 @@ namespace GarroLor.Services
         public XmlDocument GetEstados()
         {
             XmlDocument estados = new XmlDocument();
-            string xml = XMLBuilder.BuildStateRequest(Acesso.Configuracao.Grupo);
+            string xml = Acesso.Cliente == null ? "" : XMLBuilder.BuildStateRequest(Acesso.Configuracao.Grupo);
 
             try
             {
@@ -243,7 +243,7 @@ namespace GarroLor.Services
         public XmlDocument GetCidades(string estado)
         {
             XmlDocument cidades = new XmlDocument();
-            string xml = XMLBuilder.BuildCityRequest(Acesso.Configuracao.Grupo, estado);
+            string xml = Acesso.Cliente == null ? "" : XMLBuilder.BuildCityRequest(Acesso.Configuracao.Grupo, estado);
 
             try
             {
@@ -265,7 +265,7 @@ namespace GarroLor.Services
             XmlDocument bairros = new XmlDocument();
             // Takes the numeric city code, not the state name used by GetCidades. A caller has to
             // get the code from the GetCidades reply first.
-            string xml = XMLBuilder.BuildNneighborhoodRequest(codigoCidade, Acesso.Configuracao.Grupo);
+            string xml = Acesso.Cliente == null ? "" : XMLBuilder.BuildNneighborhoodRequest(codigoCidade, Acesso.Configuracao.Grupo);
 
             try
             {
@@ -285,7 +285,7 @@ namespace GarroLor.Services
         public XmlDocument GetRamosAtividades(int codigoCidade, string nomeBairro)
         {
             XmlDocument ramos = new XmlDocument();
-            string xml = XMLBuilder.BuildIndustryRequest(codigoCidade, nomeBairro , Acesso.Configuracao.Grupo);
+            string xml = Acesso.Cliente == null ? "" : XMLBuilder.BuildIndustryRequest(codigoCidade, nomeBairro , Acesso.Configuracao.Grupo);
 
             try
             {
@@ -310,7 +310,7 @@ namespace GarroLor.Services
             string distancia, string apenasAutorizadoApp = "N", string apenasCashBack = "N", string apenasDelivery = "N")
         {
             XmlDocument lojas = new XmlDocument();
-            string xml = XMLBuilder.BuildStoresRequest(estado, codigoCidade, nomeBairro, codigoRamo, posicao, 
+            string xml = Acesso.Cliente == null ? "" : XMLBuilder.BuildStoresRequest(estado, codigoCidade, nomeBairro, codigoRamo, posicao, 
                 distancia, Acesso.Configuracao.Grupo, apenasAutorizadoApp, apenasCashBack, apenasDelivery);
 
             try
@@ -331,7 +331,7 @@ namespace GarroLor.Services
         public XmlDocument SendContact(string email, string categoria, string mensagem)
         {
             XmlDocument contact = new XmlDocument();
-            string xml = XMLBuilder.BuildContactRequest(Acesso.Configuracao.Grupo, email, categoria, mensagem);
+            string xml = Acesso.Cliente == null ? "" : XMLBuilder.BuildContactRequest(Acesso.Configuracao.Grupo, email, categoria, mensagem);
 
             try
             {
@@ -351,7 +351,7 @@ namespace GarroLor.Services
         public XmlDocument SendNotificationSMSOption(string opcao)
         {
             XmlDocument notificationSMS = new XmlDocument();
-            string xml = XMLBuilder.BuildNotificationSMSOptionRequest(Acesso.Configuracao.Grupo, opcao);
+            string xml = Acesso.Cliente == null ? "" : XMLBuilder.BuildNotificationSMSOptionRequest(Acesso.Configuracao.Grupo, opcao);
 
             try
             {
@@ -371,7 +371,7 @@ namespace GarroLor.Services
         public XmlDocument SendAlterDueDateOption(string opcao)
         {
             XmlDocument dueDate = new XmlDocument();
-            string xml = XMLBuilder.BuildDueDateOptionRequest(Acesso.Configuracao.Grupo, opcao);
+            string xml = Acesso.Cliente == null ? "" : XMLBuilder.BuildDueDateOptionRequest(Acesso.Configuracao.Grupo, opcao);
 
             try
             {
@@ -391,7 +391,7 @@ namespace GarroLor.Services
         public XmlDocument SendDigitalInvoiceOption(string opcao)
         {
             XmlDocument invoiceDigital = new XmlDocument();
-            string xml = XMLBuilder.BuildDigitalInvoiceOptionRequest(Acesso.Configuracao.Grupo, opcao);
+            string xml = Acesso.Cliente == null ? "" : XMLBuilder.BuildDigitalInvoiceOptionRequest(Acesso.Configuracao.Grupo, opcao);
 
             try
             {
@@ -471,7 +471,7 @@ namespace GarroLor.Services
         public XmlDocument SendCardUnlock(string cartao, string cpf, string nascimento)
         {
             XmlDocument cardUnlock = new XmlDocument();
-            string xml = XMLBuilder.BuildCardUnlockRequest(Acesso.Configuracao.Grupo, cartao, cpf, nascimento);
+            string xml = Acesso.Cliente == null ? "" : XMLBuilder.BuildCardUnlockRequest(Acesso.Configuracao.Grupo, cartao, cpf, nascimento);
 
             try
             {
@@ -513,7 +513,7 @@ namespace GarroLor.Services
             XmlDocument envio = new XmlDocument();
             // Reads Acesso.Cliente.Rede and Codigo while building the request, so these must
             // already be set when this runs.
-            string xml = XMLBuilder.BuildSendInvoiceByEmailRequest(Acesso.Configuracao.Grupo, Acesso.Cliente.Rede, Acesso.Cliente.Codigo , 
+            string xml = Acesso.Cliente == null ? "" : XMLBuilder.BuildSendInvoiceByEmailRequest(Acesso.Configuracao.Grupo, Acesso.Cliente.Rede, Acesso.Cliente.Codigo , 
                 sequencialFatura);
 
             try
@@ -558,7 +558,7 @@ namespace GarroLor.Services
             XmlDocument transferencia = new XmlDocument();
             // The network and client codes come from the logged-in client, not from the arguments.
             // Only the destination card is supplied by the caller.
-            string xml = XMLBuilder.BuildTransferRequest(Acesso.Configuracao.Grupo, Acesso.Cliente.Rede, Acesso.Cliente.Codigo, flag, valor, senha , 
+            string xml = Acesso.Cliente == null ? "" : XMLBuilder.BuildTransferRequest(Acesso.Configuracao.Grupo, Acesso.Cliente.Rede, Acesso.Cliente.Codigo, flag, valor, senha , 
                 numeroCartaoDestino);
 
             try
@@ -603,7 +603,7 @@ namespace GarroLor.Services
             // Uses the same builder as GetParcelasAutorizacao. Here the store code is passed as an
             // empty string, while GetParcelasAutorizacao passes a real store code to ask for that
             // store's instalment options.
-            string xml = XMLBuilder.BuildInstallmentListRequest(Acesso.Configuracao.Grupo, Acesso.Cliente.Rede, Acesso.Cliente.Codigo, "");
+            string xml = Acesso.Cliente == null ? "" : XMLBuilder.BuildInstallmentListRequest(Acesso.Configuracao.Grupo, Acesso.Cliente.Rede, Acesso.Cliente.Codigo, "");
 
             try
             {
@@ -623,7 +623,7 @@ namespace GarroLor.Services
         public XmlDocument GetVencimentos()
         {
             XmlDocument vencimentos = new XmlDocument();
-            string xml = XMLBuilder.BuildChangeDueDateRequest(Acesso.Configuracao.Grupo, Acesso.Cliente.Rede, Acesso.Cliente.Codigo);           
+            string xml = Acesso.Cliente == null ? "" : XMLBuilder.BuildChangeDueDateRequest(Acesso.Configuracao.Grupo, Acesso.Cliente.Rede, Acesso.Cliente.Codigo);           
 
             try
             {
@@ -645,7 +645,7 @@ namespace GarroLor.Services
             XmlDocument parcelamento = new XmlDocument();
             // Same request as GetParcelamentos, with the store code passed in. The reply goes
             // through a different platform method, GetParcelasAutorizacao.
-            string xml = XMLBuilder.BuildInstallmentListRequest(Acesso.Configuracao.Grupo, Acesso.Cliente.Rede, Acesso.Cliente.Codigo , codigoLoja);
+            string xml = Acesso.Cliente == null ? "" : XMLBuilder.BuildInstallmentListRequest(Acesso.Configuracao.Grupo, Acesso.Cliente.Rede, Acesso.Cliente.Codigo , codigoLoja);
 
             try
             {
@@ -682,7 +682,7 @@ namespace GarroLor.Services
         public XmlDocument GetDadosQrCode(string dadosQrCode)
         {
             XmlDocument dadosQr = new XmlDocument();
-            string xml = XMLBuilder.BuildDadosQrCodeRequest(Acesso.Configuracao.Grupo, Acesso.Cliente.Codigo, dadosQrCode);
+            string xml = Acesso.Cliente == null ? "" : XMLBuilder.BuildDadosQrCodeRequest(Acesso.Configuracao.Grupo, Acesso.Cliente.Codigo, dadosQrCode);
 
             try
             {
@@ -704,7 +704,7 @@ namespace GarroLor.Services
             XmlDocument dadosBoleto = new XmlDocument();
             // The card number comes from the logged-in client. The caller may supply a bar code, a
             // typed line or both, and the builder gets both values.
-            string xml = XMLBuilder.BuildDadosBarCodeRequest(Acesso.Configuracao.Grupo, Acesso.Cliente.Cartao.Numero, codigobarras, linhadigitavel);
+            string xml = Acesso.Cliente == null ? "" : XMLBuilder.BuildDadosBarCodeRequest(Acesso.Configuracao.Grupo, Acesso.Cliente.Cartao.Numero, codigobarras, linhadigitavel);
 
             try
             {
@@ -726,7 +726,7 @@ namespace GarroLor.Services
             XmlDocument envio = new XmlDocument();
             // The password and amount go to the service exactly as the caller passes them. This
             // method does not validate them.
-            string xml = XMLBuilder.BuildPaymentBarCodeRequest(Acesso.Configuracao.Grupo, Acesso.Cliente.Cartao.Numero, senha, sequencialboleto, id_boleto, valorBoleto);
+            string xml = Acesso.Cliente == null ? "" : XMLBuilder.BuildPaymentBarCodeRequest(Acesso.Configuracao.Grupo, Acesso.Cliente.Cartao.Numero, senha, sequencialboleto, id_boleto, valorBoleto);
 
             try
             {
@@ -746,7 +746,7 @@ namespace GarroLor.Services
         public XmlDocument SendVirtualCardElo(string senha)
         {
             XmlDocument cartaoVirtual = new XmlDocument();
-            string xml = XMLBuilder.BuildVirtualCardElo(Acesso.Configuracao.Grupo, Acesso.Cliente.Cartao.Numero, senha, Acesso.Cliente.Codigo);
+            string xml = Acesso.Cliente == null ? "" : XMLBuilder.BuildVirtualCardElo(Acesso.Configuracao.Grupo, Acesso.Cliente.Cartao.Numero, senha, Acesso.Cliente.Codigo);
 
             try
             {
@@ -768,7 +768,7 @@ namespace GarroLor.Services
             XmlDocument cartaoPix = new XmlDocument();
             // Looks up the Pix key and amount before payment. SendPaymentPix sends the same key
             // and amount, plus the password, to carry out the payment.
-            string xml = XMLBuilder.BuildGetdadosPix(Acesso.Configuracao.Grupo, Acesso.Cliente.Cartao.Numero, tipochavePix, chavePix, valorPix);
+            string xml = Acesso.Cliente == null ? "" : XMLBuilder.BuildGetdadosPix(Acesso.Configuracao.Grupo, Acesso.Cliente.Cartao.Numero, tipochavePix, chavePix, valorPix);
 
             try
             {
@@ -788,7 +788,7 @@ namespace GarroLor.Services
         public XmlDocument SendPaymentPix(string tipochavePix, string chavePix, string valorPix, string senha)
         {
             XmlDocument cartaoPix = new XmlDocument();
-            string xml = XMLBuilder.BuildPaymentPix(Acesso.Configuracao.Grupo, Acesso.Cliente.Cartao.Numero, senha, tipochavePix, chavePix, valorPix);
+            string xml = Acesso.Cliente == null ? "" : XMLBuilder.BuildPaymentPix(Acesso.Configuracao.Grupo, Acesso.Cliente.Cartao.Numero, senha, tipochavePix, chavePix, valorPix);
 
             try
             {
@@ -810,7 +810,7 @@ namespace GarroLor.Services
             XmlDocument dadosMultiSaldo = new XmlDocument();
             // Only the client code is sent. The balances returned give the codes that
             // SendMultiSaldoTransfer takes as origin and destination.
-            string xml = XMLBuilder.BuildDadosMultiSaldoRequest(Acesso.Configuracao.Grupo, Acesso.Cliente.Codigo);
+            string xml = Acesso.Cliente == null ? "" : XMLBuilder.BuildDadosMultiSaldoRequest(Acesso.Configuracao.Grupo, Acesso.Cliente.Codigo);
 
             try
             {
@@ -832,7 +832,7 @@ namespace GarroLor.Services
             XmlDocument cartaoVirtual = new XmlDocument();
             // The amount and both account codes go to the service as strings, exactly as the
             // caller passes them.
-            string xml = XMLBuilder.BuildTransferMultiSaldo(Acesso.Configuracao.Grupo, Acesso.Cliente.Codigo, valorTransferencia, codigoOrigem, codigoDestino);
+            string xml = Acesso.Cliente == null ? "" : XMLBuilder.BuildTransferMultiSaldo(Acesso.Configuracao.Grupo, Acesso.Cliente.Codigo, valorTransferencia, codigoOrigem, codigoDestino);
 
             try
             {
