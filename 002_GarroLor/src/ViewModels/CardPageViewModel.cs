@@ -306,8 +306,8 @@ namespace GarroLor.ViewModels
                             _appVersion + " - " + _currentPlatform, ex)
                     );
                 SendListErrors();
-                Commom.Alert("Não foi possível Gerar o Cartão", CardElo.Status.Mensagem, "Erro na solicitação do Cartão.", _dialogService);
-                Commom.RedToast(CardElo.Status.Mensagem, "Erro na leitura do Boleto.", 0);
+                Commom.Alert("Não foi possível Gerar o Cartão", CardElo?.Status?.Mensagem ?? "Erro na solicitação do Cartão.", "Erro na solicitação do Cartão.", _dialogService);
+                Commom.RedToast(CardElo?.Status?.Mensagem ?? "Erro na solicitação do Cartão.", "Erro na leitura do Boleto.", 0);
                 _navigationService.GoBackAsync();
 
                 throw;
