@@ -51,6 +51,22 @@ namespace GarroLor.Tests
         }
 
         [Fact]
+        public async Task Points_only_card_with_no_points_to_expire_shows_none_after_returning_home()
+        {
+            var inicio = await Tela.EntrarCom(Maria, SenhaMaria, c => { c.Opcoes = "Pontos"; c.PontosAExpirar = 0; });
+            Assert.False(VM<GreetingPageViewModel>(inicio).TemPontoAExpirar);
+
+            // The first return reloads the client in the background; the second shows what it loaded.
+            for (int vez = 0; vez < 2; vez++)
+            {
+                var anterior = await NoPrincipal(() => PaginaAtual());
+                await Menu("Principal");
+                await Esperar(() => PaginaAtual() is GreetingPage g && g != anterior && Dialogos.LoadingText == null, "a página inicial recarregada");
+            }
+            Assert.False(VM<GreetingPageViewModel>(await NoPrincipal(() => PaginaAtual())).TemPontoAExpirar);
+        }
+
+        [Fact]
         public async Task Login_with_blocked_copies_asks_to_unlock_them_and_opens_the_unlock_page()
         {
             Iniciar();

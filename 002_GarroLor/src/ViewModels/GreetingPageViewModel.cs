@@ -371,7 +371,8 @@ namespace GarroLor.ViewModels
             {
                 SendErrorCompleted("Home", "OnNavigatedTo (3)", _appVersion + " - " + _currentPlatform, ex);
                 // Session-expired errors raised by ProcessarXML are only logged. Any other failure
-                // shows a toast and navigates back to the greeting page with refresh "N".
+                // shows a toast and, unless the page was already opened with refresh "N",
+                // navigates back to the greeting page with refresh "N".
                 if (ex.Message.Contains("É necessário refazer o seu acesso ao aplicativo."))
                 {
                     SendErrorCompleted("Home", "OnNavigatedTo (1)", _appVersion + " - " + _currentPlatform, ex);
@@ -380,7 +381,10 @@ namespace GarroLor.ViewModels
                 {
                     Commom.RedToast("Não foi possível consultar os detalhes do cartão.");
                     SendErrorCompleted("Home", "OnNavigatedTo (2)", _appVersion + " - " + _currentPlatform, ex);
-                    RecarregarGreeting();
+                    if (!(parameters.ContainsKey("refresh") && parameters["refresh"].ToString() == "N"))
+                    {
+                        RecarregarGreeting();
+                    }
                 }
             }
 
@@ -690,9 +694,9 @@ namespace GarroLor.ViewModels
 
                 Acesso.Cliente.Pontos.PontosDisponiveis = Cliente.Pontos.PontosDisponiveis;
                 Acesso.Cliente.Pontos.DataExpiracao = Cliente.Pontos.DataExpiracao;
-                // PontosAExpirar is set from PontosDisponiveis, not from an expiring value.
+                // PontosAExpirar is set from the expiring value returned by the server.
                 // OnNavigatedTo parses PontosAExpirar as int, so it must stay a numeric string.
-                Acesso.Cliente.Pontos.PontosAExpirar = Cliente.Pontos.PontosDisponiveis;
+                Acesso.Cliente.Pontos.PontosAExpirar = Cliente.Pontos.PontosAExpirar;
 
                 // When the server returns RefreshToken "S", the stored notification token is
                 // cleared.
@@ -932,8 +936,7 @@ namespace GarroLor.ViewModels
         #region Public Voids
         /// <summary>
         /// The lookup runs off the UI thread. Without a connection nothing happens. A fault comes
-        /// back as an AggregateException, which is rethrown from this async void method and will
-        /// not reach the caller.
+        /// back as an AggregateException, which is shown to the user and logged.
         /// </summary>
         public async void ExecuteLogin(Login login)
         {
@@ -950,9 +953,10 @@ namespace GarroLor.ViewModels
                                             throw t.Exception;
                                     });
                     }
-                    catch (AggregateException)
+                    catch (AggregateException ex)
                     {
-                        throw;
+                        Commom.RedToast(ex.InnerExceptions.Count > 0 ? ex.InnerExceptions[0].Message : ex.Message);
+                        SendListErrors();
                     }
                 }
             }
