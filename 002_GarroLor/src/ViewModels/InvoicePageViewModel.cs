@@ -500,8 +500,9 @@ namespace GarroLor.ViewModels
 			}
 			catch (Exception ex)
 			{
+				Commom.RedToast("Não foi possível copiar a Linha Digitável.");
 				ErrorList.Add(MensagemErrorFactory.NovaMensagemError("Fatura", "CopiarLinhaDigitavel", $"{_appVersion} - {_currentPlatform}", ex));
-				throw ex;
+				SendListErrors();
 			}
 		}
 
@@ -523,8 +524,9 @@ namespace GarroLor.ViewModels
 			}
 			catch (Exception ex)
 			{
+				Commom.RedToast("Não foi possível copiar o código do Pix.");
 				ErrorList.Add(MensagemErrorFactory.NovaMensagemError("Fatura", "CopiarQRCodePix", $"{_appVersion} - {_currentPlatform}", ex));
-				throw ex;
+				SendListErrors();
 			}
 		}
 
