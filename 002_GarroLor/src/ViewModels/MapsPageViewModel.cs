@@ -75,8 +75,8 @@ namespace GarroLor.ViewModels
                     tipo = (string)parameters["tipo"];                        
 
                     if (tipo == "storecenter"){
-                        // Async void: exceptions rethrown after the first await escape this try
-                        // block.
+                        // Async void: it reports its own errors instead of rethrowing them to
+                        // this try block.
                         InitMap();
                     }
                     else{
@@ -156,8 +156,9 @@ namespace GarroLor.ViewModels
             }
             catch (Exception erro)
             {
-                ErrorList.Add(MensagemErrorFactory.NovaMensagemError("Mapa", "InitMap", $"{_appVersion} - {_currentPlatform}", erro));                                
-                throw erro;
+                ErrorList.Add(MensagemErrorFactory.NovaMensagemError("Mapa", "InitMap", $"{_appVersion} - {_currentPlatform}", erro));
+                SendListErrors();
+                Commom.RedToast("Não foi possível montar o mapa.");
             }
         }        
 
@@ -201,7 +202,8 @@ namespace GarroLor.ViewModels
             catch (Exception erro)
             {
                 ErrorList.Add(MensagemErrorFactory.NovaMensagemError("Mapa", "InitMap", $"{_appVersion} - {_currentPlatform}", erro));
-                throw erro;
+                SendListErrors();
+                Commom.RedToast("Não foi possível montar o mapa.");
             }
         }
 
