@@ -72,8 +72,8 @@ namespace GarroLor.ViewModels
                     // longitude, treated as the user's position.
                     if (tipo == "storecenter")
                     {
-                        // InitMap is async void, so exceptions it rethrows after its first await
-                        // are not caught by this try block.
+                        // InitMap is async void, so it reports its own errors instead of
+                        // rethrowing them to this try block.
                         InitMap();
                     }
                     else
@@ -159,7 +159,8 @@ namespace GarroLor.ViewModels
             catch (Exception erro)
             {
                 ErrorList.Add(MensagemErrorFactory.NovaMensagemError("Mapa", "InitMap", $"{_appVersion} - {_currentPlatform}", erro));
-                throw erro;
+                SendListErrors();
+                Commom.RedToast("Não foi possível montar o mapa.");
             }            
         }
 
