@@ -197,10 +197,11 @@ namespace GarroLor.ViewModels
             {
                 ErrorList.Add(MensagemErrorFactory.NovaMensagemError("OtherServicesPayBarCodePage", "RecuperarDadosBoleto", $"{_appVersion} - {_currentPlatform}", erro));
                 SendListErrors();
-                // Boleto is the last value fetched. If the error came before any fetch, Boleto is
-                // null here and this line throws inside the handler.
-                Commom.Alert("Não foi possível Ler o Boleto", Boleto.Status.Mensagem, "Erro na Leitura do Boleto.", _dialogService);
-                Commom.RedToast(Boleto.Status.Mensagem, "Erro na leitura do Boleto.", 0);
+                // Boleto is the last value fetched. If the error came before any fetch, a generic
+                // message is shown instead.
+                var mensagem = Boleto?.Status?.Mensagem ?? "Não foi possível ler o boleto.";
+                Commom.Alert("Não foi possível Ler o Boleto", mensagem, "Erro na Leitura do Boleto.", _dialogService);
+                Commom.RedToast(mensagem, "Erro na leitura do Boleto.", 0);
                 await _navigationService.GoBackAsync();
             }
         }
@@ -243,8 +244,9 @@ namespace GarroLor.ViewModels
             {
                 ErrorList.Add(MensagemErrorFactory.NovaMensagemError("OtherServicesPayBarCodePage", "RecuperarDadosBoleto", $"{_appVersion} - {_currentPlatform}", erro));
                 SendListErrors();
-                Commom.Alert("Não foi possível Ler o Boleto", Boleto.Status.Mensagem, "Erro na Leitura do Boleto.", _dialogService);
-                Commom.RedToast(Boleto.Status.Mensagem, "Erro na leitura do Boleto.", 0);
+                var mensagem = boleto?.Status?.Mensagem ?? "Não foi possível ler o boleto.";
+                Commom.Alert("Não foi possível Ler o Boleto", mensagem, "Erro na Leitura do Boleto.", _dialogService);
+                Commom.RedToast(mensagem, "Erro na leitura do Boleto.", 0);
                 await _navigationService.GoBackAsync();
             }            
 
