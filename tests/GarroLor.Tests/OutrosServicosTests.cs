@@ -167,6 +167,22 @@ namespace GarroLor.Tests
         }
 
         [Fact]
+        public async Task Cancel_a_copy_the_server_does_not_answer_says_so_and_keeps_the_copy()
+        {
+            await Entrar(Maria, "246810");
+            var pagina = await AbrirServico<OtherServicesCancelCardPage>("Cancelar Cartão");
+            await NoPrincipal(() => pagina.FindByName<Picker>("pckCartao1").SelectedIndex = 1);
+
+            Servidor.Stop();
+            Dialogos.ConfirmAnswers.Enqueue(true);
+            await TocarTexto(pagina, "Cancelar Cartão");
+
+            await EsperarAviso("Não foi possível cancelar a via.");
+            Assert.Empty(Falhas);
+            Assert.Equal(2, await NoPrincipal(() => VM<OtherServicesCancelCardPageViewModel>(pagina).CartoesCollection.Count));
+        }
+
+        [Fact]
         public async Task Change_due_date_offers_the_server_days_with_the_current_one_checked_and_stores_the_new_day()
         {
             await Entrar(Maria, "246810");

@@ -178,7 +178,15 @@ namespace GarroLor.ViewModels
                     {
                         RetornoEnvio re = new RetornoEnvio();
                         Cartao card = CartoesCollection[CartaoSelectedIndex];
-                        ListBuilder<RetornoEnvio>.Build(_services.SendCardCancel(card.Numero, Opcao, SegundaVia).DocumentElement, "erro", ref re);
+                        try
+                        {
+                            ListBuilder<RetornoEnvio>.Build(_services.SendCardCancel(card.Numero, Opcao, SegundaVia).DocumentElement, "erro", ref re);
+                        }
+                        catch (Exception)
+                        {
+                            Commom.Alert("Atenção", "Não foi possível cancelar a via.", _dialogService);
+                            return;
+                        }
 
                         if (re.Status.Mensagem != "OK")
                         {
