@@ -191,6 +191,27 @@ namespace GarroLor.Tests
             Assert.Equal(barras, Assert.Single(Servidor.Dados.Boletos).CodigoBarras);
         }
 
+        [Fact]
+        public async Task Boleto_payment_the_server_does_not_answer_shows_the_error_and_stays_on_the_page()
+        {
+            await Entrar(Maria, SenhaMaria);
+            await Menu("Pagamento de Contas");
+            var inicio = VM<OtherServicesBillPaymentStartPageViewModel>(await Esperar<OtherServicesBillPaymentStartPage>());
+            GarroLor.Droid.QrBarcodeScanning.InFrontOfCamera = CodigoBoleto.CodigoBarras("237", DateTime.Today.AddDays(3), 99.90m, "777");
+            await Executar(inicio.ScanBarCodeCommand);
+            var pagina = await Esperar<OtherServicesPayBarCodePage>();
+            await Esperar(() => Dialogos.LoadingText == null, "os valores do boleto");
+            await Digitar(pagina, "SenhaCartao", SenhaMaria);
+
+            Servidor.Stop();
+            Dialogos.ConfirmAnswers.Enqueue(true);
+            await TocarTexto(pagina, "Efetuar Pagamento");
+
+            await EsperarAviso("Não foi possível efetuar o pagamento. Tente novamente.");
+            Assert.Empty(Falhas);
+            Assert.IsType<OtherServicesPayBarCodePage>(await NoPrincipal(() => PaginaAtual()));
+        }
+
         [Theory]
         [InlineData("", "É preciso fornecer a Linha digitável para prosseguir.")]
         [InlineData("34191.09008 63571.277308", "A linha digitável precisa estar em um formato correto e conter no mínimo 48 caracteres.")]

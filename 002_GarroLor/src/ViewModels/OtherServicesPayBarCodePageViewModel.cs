@@ -284,7 +284,7 @@ namespace GarroLor.ViewModels
                 }
                 catch (Exception)
                 {
-                    throw;
+                    Commom.Alert("Não foi possível efetuar o pagamento. Tente novamente.", _dialogService);
                 }
             }
         }
