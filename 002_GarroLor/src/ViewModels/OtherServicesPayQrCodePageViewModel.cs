@@ -355,11 +355,14 @@ namespace GarroLor.ViewModels
 
                     if (Loja.Completo)
                     {
-                        // When no option matches Loja.Parcelas, IndexOf returns -1 and the indexer
-                        // below throws.
+                        // When no option matches Loja.Parcelas, IndexOf returns -1 and no
+                        // instalment is selected.
                         var ParcelamentoIndex = _parcelamentos.Find(x => x.NumeroParcelas == Loja.Parcelas);
                         ParcelamentoSelectedIndex = ParcelamentosCollection.IndexOf(ParcelamentoIndex);
-                        ParcelamentoSelected = ParcelamentosCollection[ParcelamentoSelectedIndex];
+                        if (ParcelamentoSelectedIndex != -1)
+                            ParcelamentoSelected = ParcelamentosCollection[ParcelamentoSelectedIndex];
+                        else
+                            Commom.RedToast("Não foi possível carregar os parcelamentos.");
                     }
                     else
                     {
@@ -374,12 +377,14 @@ namespace GarroLor.ViewModels
             catch (AggregateException ae)
             {
                 ErrorList.Add(Models.MensagemErro.MensagemErrorFactory.NovaMensagemError("Outros Serviços - Pagamento Com QRCode", "CarregarParcelamentos", _appVersion + " - " + _currentPlatform, ae));
-                throw ae;
+                SendListErrors();
+                Commom.RedToast("Não foi possível carregar os parcelamentos.");
             }
             catch (Exception ex)
             {
                 ErrorList.Add(Models.MensagemErro.MensagemErrorFactory.NovaMensagemError("Outros Serviços - Pagto Com QRCode", "CarregarParcelamentos", _appVersion + " - " + _currentPlatform, ex));
-                throw ex;
+                SendListErrors();
+                Commom.RedToast("Não foi possível carregar os parcelamentos.");
             }
         }
         /// <summary>
