@@ -234,7 +234,7 @@ namespace GarroLor.ViewModels
                 }
                 catch (Exception)
                 {
-                    throw;
+                    Commom.Alert("Não foi possível efetuar a transferência. Tente novamente.", _dialogService);
                 }
 
             }
