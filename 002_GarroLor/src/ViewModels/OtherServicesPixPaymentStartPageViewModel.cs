@@ -187,8 +187,8 @@ namespace GarroLor.ViewModels
                 SendListErrors();
 
                 // Pix may still hold an earlier value, or be null, when the request itself fails.
-                Commom.Alert("Não foi possível Identificar a Chave", Pix.Status.Mensagem, "Erro ao Identificar a Chave.", _dialogService);
-                Commom.RedToast(Pix.Status.Mensagem, "Erro ao Identificar a Chave.");
+                Commom.Alert("Não foi possível Identificar a Chave", Pix?.Status?.Mensagem ?? "", "Erro ao Identificar a Chave.", _dialogService);
+                Commom.RedToast(Pix?.Status?.Mensagem ?? "", "Erro ao Identificar a Chave.");
                 await _navigationService.GoBackAsync();
             }
 
