@@ -7,6 +7,7 @@ using Prism.Commands;
 using Prism.Navigation;
 using Prism.Services;
 using System;
+using System.Threading.Tasks;
 
 namespace GarroLor.ViewModels
 {
@@ -158,7 +159,16 @@ namespace GarroLor.ViewModels
                 if (Commom.DoIHaveConnection())
                 {
                     RetornoEnvio Retorno = new RetornoEnvio();
-                    Util.ListBuilder<RetornoEnvio>.Build(_services.SendCardUnlock(_cartaoSelecionado.Numero, Identificador, Nascimento).DocumentElement, "erro", ref Retorno);
+                    try
+                    {
+                        var resposta = await Task.Run(() => _services.SendCardUnlock(_cartaoSelecionado.Numero, Identificador, Nascimento));
+                        Util.ListBuilder<RetornoEnvio>.Build(resposta.DocumentElement, "erro", ref Retorno);
+                    }
+                    catch (Exception)
+                    {
+                        Commom.Alert("Atenção", "Não foi possível desbloquear o cartão. Tente novamente.", _dialogService);
+                        return;
+                    }
 
                     // Success is signalled by the message "OK" rather than by a status code.
                     if (Retorno.Status.Mensagem != "OK")
