@@ -266,9 +266,11 @@ namespace GarroLor.ViewModels
                                     }
                                 });
                             }
-                            catch (AggregateException ex)
+                            catch (AggregateException)
                             {
-                                throw ex;
+                                SendListErrors();
+                                Commom.RedToast("Não foi possível efetuar a transferência.");
+                                return;
                             }
                         }
 
