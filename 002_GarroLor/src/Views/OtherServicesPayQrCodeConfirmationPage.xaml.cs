@@ -29,6 +29,8 @@ namespace GarroLor.Views
 
         protected Database.DataAccess _dataAccess = new Database.DataAccess();
 
+        private TaskCompletionSource<bool> _gravacaoPng;
+
         public OtherServicesPayQrCodeConfirmationPage()
         {
             InitializeComponent();
@@ -53,16 +55,17 @@ namespace GarroLor.Views
                     if (!_comprovanteGerado)
                     {
                         // GravarPng is async void and is not awaited, so it runs until its first
-                        // await and returns; the delay only gives the capture time to finish, and
-                        // its exceptions never reach the catch here.
+                        // await and returns; its completion and exceptions are reported through
+                        // _gravacaoPng, which is awaited here before the record is written.
+                        _gravacaoPng = new TaskCompletionSource<bool>();
                         GravarPng();
-                        await Task.Delay(2000);
+                        await _gravacaoPng.Task;
                         // Sets _path, which the share request below depends on; sharing must not
                         // run before it.
                         GravarComprovante();
                     }
 
-                    // Null when the capture has not completed within the delay, in which case
+                    // Null when no capture has produced an image, in which case
                     // nothing is shared and no error is shown.
                     if (_imageStream != null)
                     {
@@ -120,10 +123,11 @@ namespace GarroLor.Views
                 // Set only after the image is saved, so a failed save leaves a retry possible.
                 _comprovanteGerado = true;
                 OtherServicesPayQrCodeConfirmationPageViewModel.ComprovanteGerado = true;
+                _gravacaoPng?.TrySetResult(true);
             }
             catch (Exception ex)
             {
-                throw ex;
+                _gravacaoPng?.TrySetException(ex);
             }
         }
     }
