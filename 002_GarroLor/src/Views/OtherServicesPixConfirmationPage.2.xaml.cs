@@ -30,10 +30,11 @@ namespace GarroLor.Views
                 // Set only after the save returns, so a failed capture or save leaves both flags
                 // unchanged.
                 OtherServicesPixConfirmationPageViewModel.ComprovanteGerado = true;
+                _gravacaoPng?.TrySetResult(true);
             }
             catch (Exception ex)
             {
-                throw ex;
+                _gravacaoPng?.TrySetException(ex);
             }            
         }      
     }

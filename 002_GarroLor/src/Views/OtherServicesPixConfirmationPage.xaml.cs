@@ -27,6 +27,8 @@ namespace GarroLor.Views
         protected string _path;
         protected Boolean _comprovanteGerado;
 
+        private TaskCompletionSource<bool> _gravacaoPng;
+
         public OtherServicesPixConfirmationPage()
         {
             InitializeComponent();
@@ -47,10 +49,12 @@ namespace GarroLor.Views
                     // add no second history record.
                     if (!this._comprovanteGerado)
                     {
+                        // GravarPng is called without await; its completion and exceptions are
+                        // reported through _gravacaoPng, which is awaited before the history
+                        // record is written.
+                        _gravacaoPng = new TaskCompletionSource<bool>();
                         this.GravarPng();
-                        // GravarPng is called without await, and this two-second pause comes
-                        // before the history record is written.
-                        await Task.Delay(2000);
+                        await _gravacaoPng.Task;
                         // This call also sets _path, which the share request below reads, so it
                         // must run first.
                         this.GravarComprovante();
