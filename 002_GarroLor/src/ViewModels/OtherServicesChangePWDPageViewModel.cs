@@ -120,7 +120,15 @@ namespace GarroLor.ViewModels
                                 Cartao cartao = CartoesCollection[CartaoSelectedIndex];
                                 // The password is sent together with the copy's card number; only
                                 // a response message of exactly "OK" counts as success.
-                                ListBuilder<RetornoEnvio>.Build(_services.SendChangePWD(cartao.Numero, SenhaAtual, NovaSenha).DocumentElement, "erro", ref re);
+                                try
+                                {
+                                    ListBuilder<RetornoEnvio>.Build(_services.SendChangePWD(cartao.Numero, SenhaAtual, NovaSenha).DocumentElement, "erro", ref re);
+                                }
+                                catch (Exception)
+                                {
+                                    Commom.Alert("Atenção", "Não foi possível alterar a senha.", _dialogService);
+                                    return;
+                                }
 
                                 if (re.Status.Mensagem != "OK")
                                 {
