@@ -12,10 +12,10 @@ using static GarroLor.Tests.Aparelho;
 
 namespace GarroLor.Tests
 {
-    /// <summary>Access and session (issue 9) from MainActivity, against the back-end stand-in: start routing (J1), login and
-    /// its checks (J2), the login page modes (J2b), the saved-card chooser (J3, J4, J5), biometric login and the biometrics
-    /// switch (J6, J48), the terms PDF (J7), log out, switch card and privacy policy (J8, J9, J10), the saved cards list
-    /// (J50); and issue 3's tab activation and GoBack through the card details tabs.</summary>
+    /// <summary>Access and session from MainActivity, against the back-end stand-in: start routing, login and its checks,
+    /// the login page modes, the saved-card chooser, biometric login and the biometrics switch, the terms PDF, log out,
+    /// switch card and privacy policy, the saved cards list; and the tab activation and GoBack through the card details
+    /// tabs.</summary>
     public class AcessoTests
     {
         const string Maria = "6062820000000029", SenhaMaria = "246810", Jose = "6062820000000011", SenhaJose = "1234";
@@ -79,7 +79,7 @@ namespace GarroLor.Tests
 
         #endregion
 
-        #region J1, J2 início e login
+        #region início e login
 
         [Fact]
         public async Task Start_with_no_saved_card_shows_the_login_page()
@@ -140,7 +140,7 @@ namespace GarroLor.Tests
 
         #endregion
 
-        #region J3, J4, J5 escolha de cartão salvo
+        #region escolha de cartão salvo
 
         [Fact]
         public async Task Opening_the_app_with_several_saved_cards_shows_the_card_chooser()
@@ -205,7 +205,7 @@ namespace GarroLor.Tests
 
         #endregion
 
-        #region J6, J48 biometria
+        #region biometria
 
         static async Task LigarBiometria()
         {
@@ -277,7 +277,7 @@ namespace GarroLor.Tests
 
         #endregion
 
-        #region J7 termos
+        #region termos
 
         static async Task<PdfAcceptPage> TermosAposLogin()
         {
@@ -319,7 +319,7 @@ namespace GarroLor.Tests
 
         #endregion
 
-        #region J8, J9, J10 menu
+        #region menu
 
         [Fact]
         public async Task The_menu_of_a_plain_card_shows_only_the_entries_its_options_allow()
@@ -384,7 +384,7 @@ namespace GarroLor.Tests
 
         #endregion
 
-        #region J50 cartões salvos
+        #region cartões salvos
 
         [Fact]
         public async Task Adding_a_saved_card_validates_it_on_the_server_and_lists_it()
@@ -459,7 +459,7 @@ namespace GarroLor.Tests
 
         #endregion
 
-        #region Issue 3: abas
+        #region abas
 
         [Fact]
         public async Task Card_details_tabs_become_active_as_the_user_changes_tab_and_back_returns_home()

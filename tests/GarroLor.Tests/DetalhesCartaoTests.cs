@@ -10,7 +10,7 @@ using ClienteServidor = WsInterfaceAtendimento.Cliente;
 
 namespace GarroLor.Tests
 {
-    /// <summary>The card details tabs: invoices (J14-J20), last entries (J21), points (J22) and carnês (J23-J24).</summary>
+    /// <summary>The card details tabs: invoices, last entries, points and carnês.</summary>
     public class DetalhesCartaoTests
     {
         const string Maria = "6062820000000029", SenhaMaria = "246810";

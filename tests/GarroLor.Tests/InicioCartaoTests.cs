@@ -12,7 +12,7 @@ using ClienteServidor = WsInterfaceAtendimento.Cliente;
 
 namespace GarroLor.Tests
 {
-    /// <summary>The home screen (J11-J13), alerts (J25), the wallet (J26) and the virtual card (J27).</summary>
+    /// <summary>The home screen, alerts, the wallet and the virtual card.</summary>
     public class InicioCartaoTests
     {
         const string Maria = "6062820000000029", SenhaMaria = "246810";

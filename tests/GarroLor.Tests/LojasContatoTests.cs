@@ -12,7 +12,7 @@ using static GarroLor.Tests.Aparelho;
 namespace GarroLor.Tests
 {
     /// <summary>
-    /// Accredited stores (J28 filter, J29 list and copied address, J30 map) and contact (J31 form, J32 WhatsApp),
+    /// Accredited stores (filter, list and copied address, map) and contact (form, WhatsApp),
     /// from the master menu after a login, against the back-end stand-in.
     /// </summary>
     public class LojasContatoTests

@@ -12,9 +12,9 @@ using RadioButton = Plugin.InputKit.Shared.Controls.RadioButton;
 
 namespace GarroLor.Tests
 {
-    /// <summary>Other services (issue 12): the tiles (J33), change password (J34), block the account (J35), unlock a
-    /// copy (J36), cancel a copy (J37), due date (J38), SMS (J39), digital invoice (J40), limit transfer (J41),
-    /// synchronization (J49), external link (J51) and back home (J53), each reached through the master menu and its tile.</summary>
+    /// <summary>Other services: the tiles, change password, block the account, unlock a copy, cancel a copy, due date,
+    /// SMS, digital invoice, limit transfer, synchronization, external link and back home, each reached through the
+    /// master menu and its tile.</summary>
     public class OutrosServicosTests
     {
         const string Maria = "6062820000000029", Antonio = "6062820000000045";

@@ -13,8 +13,8 @@ using static GarroLor.Tests.Aparelho;
 
 namespace GarroLor.Tests
 {
-    /// <summary>Payments (issue 13): purchase authorisation without a QR code (J42), with a store QR code (J43), the
-    /// receipt page (J44), boleto (J45), Pix (J46) and the saved receipts (J47), from the menu and the
+    /// <summary>Payments: purchase authorisation without a QR code, with a store QR code, the receipt page, boleto, Pix
+    /// and the saved receipts, from the menu and the
     /// OtherServicesPage tiles, against the back-end stand-in.</summary>
     public class PagamentosTests
     {
@@ -22,7 +22,6 @@ namespace GarroLor.Tests
 
         static Cliente ClienteMaria => Servidor.Dados.BuscarCartao(Maria).cliente;
 
-        // J42
         [Fact]
         public async Task Purchase_without_QR_lists_the_stores_pays_the_searched_store_and_shows_the_receipt()
         {
@@ -74,7 +73,6 @@ namespace GarroLor.Tests
             Assert.IsType<OtherServicesPurchaseAuthorizationPage>(await NoPrincipal(PaginaAtual));
         }
 
-        // J43
         [Fact]
         public async Task Pay_with_a_complete_store_QR_code_fixes_amount_and_installments_and_debits_the_limit()
         {
@@ -106,7 +104,6 @@ namespace GarroLor.Tests
             Assert.Empty(Servidor.Dados.Autorizacoes);
         }
 
-        // J44
         [Fact]
         public async Task Receipt_is_saved_in_the_data_folder_and_shared_then_back_goes_home_without_asking()
         {
@@ -143,7 +140,6 @@ namespace GarroLor.Tests
             Assert.Empty(await NoPrincipal(() => new Database.DataAccess().GetComprovantes(Maria)));
         }
 
-        // J45
         [Fact]
         public async Task Boleto_pasted_is_read_from_the_server_paid_with_the_password_and_debited_with_the_fee()
         {
@@ -230,7 +226,6 @@ namespace GarroLor.Tests
             Assert.Empty(Servidor.Dados.Boletos);
         }
 
-        // J46
         [Fact]
         public async Task Pix_to_a_CPF_key_confirms_the_payee_takes_the_password_debits_and_saves_the_shared_receipt()
         {
@@ -297,7 +292,6 @@ namespace GarroLor.Tests
             Assert.DoesNotContain(Avisos(), a => a.StartsWith("A chave pertence ao recebedor"));
         }
 
-        // J47
         [Fact]
         public async Task Proof_of_payments_lists_this_cards_receipts_newest_first_and_shares_the_tapped_one()
         {
