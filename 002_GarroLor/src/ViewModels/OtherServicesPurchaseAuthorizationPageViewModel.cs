@@ -320,7 +320,7 @@ namespace GarroLor.ViewModels
             }
             catch (AggregateException e)
             {
-                ErrorList.Add(MensagemErrorFactory.NovaMensagemError("Outros Serviços - Pagto Sem QRCode", "CarregarLojas", _appVersion + " - " + _currentPlatform, (Exception)e));
+                ErrorList.Add(MensagemErrorFactory.NovaMensagemError("Outros Serviços - Pagto Sem QRCode", "CarregarLojas", _appVersion + " - " + _currentPlatform, e));
                 throw e;
             }
             catch (Exception e)
@@ -395,7 +395,7 @@ namespace GarroLor.ViewModels
             }
             catch (AggregateException e)
             {
-                ErrorList.Add(MensagemErrorFactory.NovaMensagemError("Outros Serviços - Pagto Sem QRCode", "CarregarParcelamentos", _appVersion + " - " + _currentPlatform, (Exception)e));
+                ErrorList.Add(MensagemErrorFactory.NovaMensagemError("Outros Serviços - Pagto Sem QRCode", "CarregarParcelamentos", _appVersion + " - " + _currentPlatform, e));
                 throw e;
             }
             catch (Exception e)
@@ -512,7 +512,7 @@ namespace GarroLor.ViewModels
                 }
                 catch (AggregateException e)
                 {
-                    this.ErrorList.Add(MensagemErrorFactory.NovaMensagemError("Outros Serviços - Pagto Sem QRCode", "Autorizar", this._appVersion + " - " + this._currentPlatform, (Exception)e));
+                    this.ErrorList.Add(MensagemErrorFactory.NovaMensagemError("Outros Serviços - Pagto Sem QRCode", "Autorizar", this._appVersion + " - " + this._currentPlatform, e));
                     this.SendListErrors();
                     Commom.RedToast("Não foi possível autorizar a compra.");
                 }
