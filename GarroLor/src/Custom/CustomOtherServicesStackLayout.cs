@@ -56,16 +56,14 @@ namespace GarroLor.Custom
             set => SetValue(UrlExternalItemBackgroundColorProperty, value);
         }
 
-        private StackLayout currentLayout;
-
         public CustomOtherServicesStackLayout()
         {
             ItemDataTemplate = new DataTemplate();
         }
 
         /// <summary>
-        /// Each call removes the grid added by the previous call and appends a fresh one, so only
-        /// one set of tiles is shown.
+        /// Each call replaces the previous grid in Children with a fresh one, so only one set of
+        /// tiles is shown.
         /// </summary>
         private void OnItemsSourceChanged()
         {
@@ -248,9 +246,7 @@ namespace GarroLor.Custom
             };
 
             layoutMaster.Children.Add(gridMaster);
-            if (currentLayout != null)
-                Children.Remove(currentLayout);
-            currentLayout = layoutMaster;
+            Children.Clear();
             Children.Add(layoutMaster);
         }
     }

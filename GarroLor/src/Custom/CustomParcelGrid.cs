@@ -19,19 +19,13 @@ namespace GarroLor.Custom
             set => SetValue(ItemsSourceProperty, value);
         }
 
-        private ScrollView currentScrollView;
-
         /// <summary>
-        /// Each call removes the ScrollView added by the previous call and, when a collection is set,
+        /// Each call clears the ScrollView of the previous call and, when a collection is set,
         /// appends a new one to Children.
         /// </summary>
         private void OnItemsSourceChanged()
         {
-            if (currentScrollView != null)
-            {
-                Children.Remove(currentScrollView);
-                currentScrollView = null;
-            }
+            Children.Clear();
 
             if (ItemsSource == null)
                 return;
@@ -159,7 +153,6 @@ namespace GarroLor.Custom
                 Content = gridMaster,
             };
 
-            currentScrollView = scrollview;
             Children.Add(scrollview);
 
         }

@@ -21,7 +21,6 @@ namespace GarroLor.Custom
     {
         private readonly DataAccess _dataAccess = new DataAccess();
         private DigitalPrint _digitalPrint;
-        private ScrollView _scrollView;
 
         /// <summary>
         /// Rows are rebuilt only when the collection itself is reassigned. Adding or removing items
@@ -280,9 +279,7 @@ namespace GarroLor.Custom
             scrollView.Content = stackLayout;
 
 
-            if (_scrollView != null)
-                Children.Remove(_scrollView);
-            _scrollView = scrollView;
+            Children.Clear();
             Children.Add(scrollView);
         }
 
