@@ -694,9 +694,6 @@ namespace GarroLor.ViewModels
 
                 Acesso.Cliente.Pontos.PontosDisponiveis = Cliente.Pontos.PontosDisponiveis;
                 Acesso.Cliente.Pontos.DataExpiracao = Cliente.Pontos.DataExpiracao;
-                // PontosAExpirar is set from the expiring value returned by the server.
-                // OnNavigatedTo parses PontosAExpirar as int, so it must stay a numeric string.
-                Acesso.Cliente.Pontos.PontosAExpirar = Cliente.Pontos.PontosAExpirar;
 
                 // When the server returns RefreshToken "S", the stored notification token is
                 // cleared.
