@@ -29,8 +29,6 @@ namespace GarroLor.Views
 
         protected Database.DataAccess _dataAccess = new Database.DataAccess();
 
-        private TaskCompletionSource<bool> _gravacaoPng;
-
         public OtherServicesPayQrCodeConfirmationPage()
         {
             InitializeComponent();
@@ -54,12 +52,9 @@ namespace GarroLor.Views
                     // insert and just share the same file again.
                     if (!_comprovanteGerado)
                     {
-                        // GravarPng is async void and is not awaited, so it runs until its first
-                        // await and returns; its completion and exceptions are reported through
-                        // _gravacaoPng, which is awaited here before the record is written.
-                        _gravacaoPng = new TaskCompletionSource<bool>();
-                        GravarPng();
-                        await _gravacaoPng.Task;
+                        // Awaited, so the record is written only after the image is saved, and a
+                        // failed capture ends in the alert below.
+                        await GravarPng();
                         // Sets _path, which the share request below depends on; sharing must not
                         // run before it.
                         GravarComprovante();
@@ -107,7 +102,7 @@ namespace GarroLor.Views
             }
         }
 
-        private async void GravarPng()
+        private async Task GravarPng()
         {
             try
             {
@@ -123,11 +118,10 @@ namespace GarroLor.Views
                 // Set only after the image is saved, so a failed save leaves a retry possible.
                 _comprovanteGerado = true;
                 OtherServicesPayQrCodeConfirmationPageViewModel.ComprovanteGerado = true;
-                _gravacaoPng?.TrySetResult(true);
             }
             catch (Exception ex)
             {
-                _gravacaoPng?.TrySetException(ex);
+                throw ex;
             }
         }
     }

@@ -3,6 +3,7 @@ using GarroLor.Helper;
 using GarroLor.ViewModels;
 using ImageFromXamarinUI;
 using System;
+using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -10,13 +11,13 @@ namespace GarroLor.Views
 {
     public partial class OtherServicesPixConfirmationPage : ContentPage
     {
-        private void GravarPng() => DownloadComprovante(this, EventArgs.Empty);
+        private Task GravarPng() => DownloadComprovante(this, EventArgs.Empty);
 
         /// <summary>
         /// Handler for the download action: captures the receipt panel, saves it under _filename,
         /// then flags the receipt as created on both the page and the view model.
         /// </summary>
-        private async void DownloadComprovante(object sender, EventArgs e)
+        private async Task DownloadComprovante(object sender, EventArgs e)
         {
             try
             {
@@ -30,11 +31,10 @@ namespace GarroLor.Views
                 // Set only after the save returns, so a failed capture or save leaves both flags
                 // unchanged.
                 OtherServicesPixConfirmationPageViewModel.ComprovanteGerado = true;
-                _gravacaoPng?.TrySetResult(true);
             }
             catch (Exception ex)
             {
-                _gravacaoPng?.TrySetException(ex);
+                throw ex;
             }            
         }      
     }

@@ -27,8 +27,6 @@ namespace GarroLor.Views
         protected string _path;
         protected Boolean _comprovanteGerado;
 
-        private TaskCompletionSource<bool> _gravacaoPng;
-
         public OtherServicesPixConfirmationPage()
         {
             InitializeComponent();
@@ -49,12 +47,9 @@ namespace GarroLor.Views
                     // add no second history record.
                     if (!this._comprovanteGerado)
                     {
-                        // GravarPng is called without await; its completion and exceptions are
-                        // reported through _gravacaoPng, which is awaited before the history
-                        // record is written.
-                        _gravacaoPng = new TaskCompletionSource<bool>();
-                        this.GravarPng();
-                        await _gravacaoPng.Task;
+                        // Awaited, so the history record is written only after the image is
+                        // saved, and a failed capture ends in the alert below.
+                        await this.GravarPng();
                         // This call also sets _path, which the share request below reads, so it
                         // must run first.
                         this.GravarComprovante();
