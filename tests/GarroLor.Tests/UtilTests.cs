@@ -1,5 +1,7 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Xml;
+using GarroLor.Extensions;
 using GarroLor.Models;
 using Xunit;
 using static GarroLor.Custom.Util;
@@ -8,7 +10,7 @@ namespace GarroLor.Tests
 {
     /// <summary>
     /// The rules of GarroLor.Custom.Util that the jobs rest on: reading the replies' item lists,
-    /// and the checks of the unlock and contact forms.
+    /// and the checks of the unlock and contact forms; and the index lookup of GarroLor.Extensions.
     /// </summary>
     public class UtilTests
     {
@@ -132,6 +134,14 @@ namespace GarroLor.Tests
         public void FormatarCartaoAsterisco_keeps_the_last_four_digits()
         {
             Assert.Equal("****.****.****.3456", FormatarCartaoAsterisco("1234567890123456"));
+        }
+
+        [Fact]
+        public void IndexOf_finds_the_object_in_a_lazy_sequence()
+        {
+            object primeiro = new object(), segundo = new object();
+
+            Assert.Equal(1, new[] { primeiro, segundo }.Select(o => o).IndexOf(segundo));
         }
     }
 }

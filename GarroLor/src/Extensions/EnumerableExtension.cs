@@ -13,7 +13,6 @@ namespace GarroLor.Extensions
             int res = -1;
             var e = self.GetEnumerator();
             int index = 0;
-            e.Reset();
             while (e.MoveNext())
             {
                 // Compares references with ==, so an equal but distinct object is not found.
